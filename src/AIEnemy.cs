@@ -1198,6 +1198,7 @@ public class AIEnemy : MonoBehaviour
         EffectBase effbase = new EffectBase();
         effbase.effectType = EFFECTS.DAMAGE;
         effbase.Damage = myStats.units * myStats.magicDamgePerUnit;
+        EffectList.Add(effbase);
         yield return new WaitForSeconds(0.5f);
         // Three pulses 0.5 s apart, each centred where the creature stands at that moment.
         Party.party.ExplodeInRadius(EffectList, range, transform.position);

@@ -98,7 +98,7 @@ public class SaveLoadManager : MonoBehaviour {
         ES2.Save(GameEventHandler.GE.LoadedLevel, sceneObjectFile + "?tag=Level");
         // This only logs. The saved level is GameEventHandler's value, not Unity's.
         if (GameEventHandler.GE.LoadedLevel != Application.loadedLevel)
-            Debug.Log("GameEventHandler.GE.LoadedLevel:" + GameEventHandler.GE.LoadedLevel + "Application.loadedLevel mismatch :" + GameEventHandler.GE.LoadedLevel);
+            Debug.Log("GameEventHandler.GE.LoadedLevel:" + GameEventHandler.GE.LoadedLevel + "Application.loadedLevel mismatch :" + Application.loadedLevel);
 		
 		tpc.UnMount(); //it was causing a problem if you were mounted when you saved.. So just unmount before save.
 		
