@@ -50,9 +50,8 @@ public class Commands
                 Frames(Math.Max(1, (int)Math.Round(s / FrameTime)));
                 return true;
             case "click":
-                if (w.Length != 2) return false;
-                if ((go = Find(w[1])) != null) Send(go, w[1], "OnClick", null);
-                return true;
+                if (w.Length == 2 && (go = Find(w[1])) != null) Send(go, w[1], "OnClick", null);
+                return w.Length == 2;
             case "call":
                 if (w.Length < 3) return false;
                 if ((go = Find(w[1])) != null) Send(go, w[1], w[2], w.Length > 3 ? Arg(string.Join(" ", w.Skip(3))) : null);
@@ -96,10 +95,7 @@ public class Commands
         }
     }
 
-    static void Frames(int n)
-    {
-        for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.Frame(FrameTime);
-    }
+    static void Frames(int n) { for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.Frame(FrameTime); }
 
     /// <summary>Words of the line; "double quotes" keep spaces inside one word.</summary>
     static string[] Split(string line)
@@ -162,12 +158,7 @@ public class Commands
         else go.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
     }
 
-    static bool HasMethod(Type t, string method)
-    {
-        for (; t != null; t = t.BaseType)
-            if (t.GetMethods(Members).Any(m => m.Name == method)) return true;
-        return false;
-    }
+    static bool HasMethod(Type t, string method) => t != null && (t.GetMethods(Members).Any(m => m.Name == method) || HasMethod(t.BaseType, method));
 
     /// <summary>Sets a slider's, scroll bar's or toggle's value as the user would, without its handler.</summary>
     static bool SetValue(GameObject go, string path, string value)
@@ -178,11 +169,7 @@ public class Commands
         UIToggle toggle = go.GetComponent<UIToggle>();
         if (bar != null) { if (!isFloat) return false; bar.value = f; }
         else if (slider != null) { if (!isFloat) return false; slider.value = f; }
-        else if (toggle != null)
-        {
-            if (value != "true" && value != "false") return false;
-            toggle.value = value == "true";
-        }
+        else if (toggle != null) { if (value != "true" && value != "false") return false; toggle.value = value == "true"; }
         else Engine.Print("no slider, scroll bar or toggle on " + path);
         return true;
     }
@@ -217,11 +204,7 @@ public class Commands
         Engine.Print(path + " " + member + " = " + Format(obj, 0));
     }
 
-    static bool IsNamed(Type t, string name)
-    {
-        for (; t != null; t = t.BaseType) if (t.Name == name) return true;
-        return false;
-    }
+    static bool IsNamed(Type t, string name) => t != null && (t.Name == name || IsNamed(t.BaseType, name));
 
     static bool TryMember(object obj, string name, out object value)
     {

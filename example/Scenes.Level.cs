@@ -7,14 +7,16 @@ using UnityEngine;
 /// editor would have saved it, then the level's UI (BuildLevelUi, Scenes.LevelUi.cs). Art and
 /// effects are empty placeholder objects. Objects the game keeps across loads (Godject, the
 /// SaveLoadManager, the camera rig, Player1 and its party) are built on the first load only: a later
-/// copy would destroy itself anyway. Names and positions: see the table in README's scene notes.
+/// copy would destroy itself anyway.
 ///
-/// Scene 1 map (the player starts mounted on ogreMount at StartPosition, looking along +z):
+/// Scene 1 map (the player starts mounted on ogreMount at StartPosition (0,0,0), looking along +z;
+/// the axes move the whole party along the camera's view, about 6 units a second):
 ///   Knight (3,0,-2) party member; QuestGiver (-5,0,5) with QuestButton; Chest (5,0,5); Shop (-5,0,-5);
 ///   SpawnGhouls (0,0,15) r 8, melee Ghouls; SpawnNecromancer (0,0,60) r 30, caster that shoots and
-///   summons GolemMinion, quest 2; SpawnCyclops (-60,0,30) r 12, strong melee; Portal (40,0,0) with
-///   PortalGuardian (40,0,5); FallCatcher pit (-25,0,0) r 3; DistanceSpawner (0,0,-25) r 8;
-///   DelayedSound; MinimapCamera (0,80,0).
+///   summons GolemMinion, quest 2; SpawnCyclops (-50,0,0) r 12, strong melee with a breath; Portal (40,0,0) with
+///   PortalGuardian (40,0,5); FallCatcher pit (-20,0,-20) r 3; DistanceSpawner (0,0,-25) r 8;
+///   DelayedSound (plays 3 s after the start); MinimapCamera (0,80,0).
+/// Scene 2: StartPosition (0,0,0); SpawnLeviathon (0,0,20) r 10, the last quest (26).
 /// </summary>
 static partial class Scenes
 {
@@ -45,11 +47,14 @@ static partial class Scenes
         {
             WPlayer();
             WPartyMember("Knight", new Vector3(3, 0, -2));
-            WPartyMember("ogreMount", Vector3.zero);
         }
+        // The level's mount (kept once made, like every unit). It is no party member: it carries
+        // its rider and does not follow (a follower steed would teleport to its own rider while a
+        // level change lifts the rider).
+        if (!GameObject.Find("ogreMount")) WScenePut(WPartyUnit("ogreMount"), Vector3.zero);
         WTwin(() => WSpawner("SpawnGhouls", "Ghoul", 8, -1), new Vector3(0, 0, 15));
         WTwin(() => WSpawner("SpawnNecromancer", "Necromancer", 30, 2), new Vector3(0, 0, 60));
-        WTwin(() => WSpawner("SpawnCyclops", "Cyclops", 12, -1), new Vector3(-60, 0, 30));
+        WTwin(() => WSpawner("SpawnCyclops", "Cyclops", 12, -1), new Vector3(-50, 0, 0));
         WChests();
 
         GameObject giver = WMake("QuestGiver", null, new Vector3(-5, 0, 5));
@@ -57,14 +62,14 @@ static partial class Scenes
         quest.questNumber = 1; // shows quest 1 and completes quest 0 (talk to the giver)
         quest.gameObject.AddComponent<UILabel>().text = "!";
 
-        GameObject portal = WTrigger("Portal", new Vector3(40, 0, 0), 2);
+        GameObject portal = WTrigger("Portal", new Vector3(40, 0, 0), 3);
         NewLevelTrigger trigger = portal.AddComponent<NewLevelTrigger>();
         trigger.levelToLoad = 2;
         trigger.enabled = false;
-        GameObject guardian = WScenePut(WEnemy("PortalGuardian", CREATURETYPE.KNIGHT, CLASS.COMMONER, 150, 12, 0, 2), new Vector3(40, 0, 5));
+        GameObject guardian = WScenePut(WUnit("PortalGuardian", true, CREATURETYPE.KNIGHT, CLASS.COMMONER, 150, 12, 0, 2), new Vector3(40, 0, 5));
         guardian.GetComponent<CombatStats>().levelTrigger = trigger;
 
-        WTrigger("FallCatcher", new Vector3(-25, 0, 0), 3).AddComponent<CatchFallThroughTerrain>();
+        WTrigger("FallCatcher", new Vector3(-20, 0, -20), 3).AddComponent<CatchFallThroughTerrain>();
         GameObject distance = WStats(WTrigger("DistanceSpawner", new Vector3(0, 0, -25), 8), CREATURETYPE.GOLEM, CLASS.COMMONER, 100, 0, 0, 1);
         distance.AddComponent<DistanceSpawner>();
         WHud(distance);
@@ -144,7 +149,7 @@ static partial class Scenes
     /// <summary>Player1 with its camera rig (tag MainCamera, MouseOrbitImproved on CamPos).</summary>
     static void WPlayer()
     {
-        GameObject player = WScenePut(WUnit("Player1", false, CREATURETYPE.WITCH, CLASS.WIZARD, 200, 12, 20, 1), Vector3.zero);
+        GameObject player = WScenePut(WUnit("Player1", false, CREATURETYPE.WITCH, CLASS.WIZARD, 200, 12, 60, 1), Vector3.zero);
         CombatStats stats = player.GetComponent<CombatStats>();
         stats.Summon = new[] { WPre["GOLEM_mecanim"] };
         stats.SummoningLeadershipPerUnit = 200;
@@ -191,19 +196,24 @@ static partial class Scenes
         WProjectile("SlowBolt", 10).GetComponent<ProjectileCollision>().effects.Add(EFFECTS.SLOW);
         WPrefab(WMake("ShieldBuff", null, Vector3.zero)).AddComponent<Buff>().effectType = EFFECTS.SHIELD;
 
-        // The party's units: the ones the inventory's army icons raise, the mount and the player's summon.
-        foreach (string name in new[] { "Knight", "Archer", "ogreMount", "GOLEM_mecanim" })
+        // The party's units: the ones the inventory's army icons raise and the player's summon.
+        foreach (string name in new[] { "Knight", "Archer", "GOLEM_mecanim" })
             WSaveTwin(WPartyUnit(name));
 
-        WPrefab(WEnemy("Ghoul", CREATURETYPE.GHOUL, CLASS.COMMONER, 60, 5, 0, 3));
-        WPrefab(WEnemy("GolemMinion", CREATURETYPE.GOLEM, CLASS.COMMONER, 60, 4, 0, 1));
-        GameObject necro = WPrefab(WEnemy("Necromancer", CREATURETYPE.NECROMANCER, CLASS.MAGE, 80, 3, 8, 2));
+        WPrefab(WUnit("Ghoul", true, CREATURETYPE.GHOUL, CLASS.COMMONER, 80, 5, 0, 3));
+        WPrefab(WUnit("GolemMinion", true, CREATURETYPE.GOLEM, CLASS.COMMONER, 60, 4, 0, 1));
+        GameObject necro = WPrefab(WUnit("Necromancer", true, CREATURETYPE.NECROMANCER, CLASS.MAGE, 80, 3, 8, 2));
         CombatStats necroStats = necro.GetComponent<CombatStats>();
         necroStats.Summon = new[] { WPre["GolemMinion"] };
         necroStats.SummoningLeadershipPerUnit = 150;
         necro.GetComponent<AIEnemy>().projectile = WPre["DarkBolt"].GetComponent<Rigidbody>();
-        WPrefab(WEnemy("Cyclops", CREATURETYPE.CYCLOPS, CLASS.COMMONER, 400, 40, 0, 3));
-        WPrefab(WEnemy("Leviathon", CREATURETYPE.DAEMON, CLASS.COMMONER, 300, 20, 0, 2));
+        // A caster that breathes on what is within 10 units and shoots farther.
+        GameObject cyclops = WPrefab(WUnit("Cyclops", true, CREATURETYPE.CYCLOPS, CLASS.MAGE, 400, 40, 20, 3));
+        AIEnemy breather = cyclops.GetComponent<AIEnemy>();
+        breather.projectile = WPre["DarkBolt"].GetComponent<Rigidbody>();
+        breather.BreathPrefab = WEffect("Breath");
+        breather.BreathParent = WMake("Mouth", cyclops, new Vector3(0, 1.8f, 0.5f)).transform;
+        WPrefab(WUnit("Leviathon", true, CREATURETYPE.DAEMON, CLASS.COMMONER, 300, 20, 0, 2));
     }
 
     /// <summary>A party unit by name: its stats and special.</summary>
@@ -213,7 +223,7 @@ static partial class Scenes
         switch (name)
         {
             case "Knight":
-                go = WUnit(name, false, CREATURETYPE.KNIGHT, CLASS.COMMONER, 120, 10, 0, 3);
+                go = WUnit(name, false, CREATURETYPE.KNIGHT, CLASS.COMMONER, 50, 10, 0, 3);
                 go.GetComponent<ThirdPersonControllercs>().special = SPECIALS.TAUNT;
                 go.GetComponent<CombatStats>().baseLeadership = 30;
                 break;
@@ -234,17 +244,10 @@ static partial class Scenes
         return go;
     }
 
-    /// <summary>An enemy: tag teamfightall on layer 10, AIEnemy.</summary>
-    static GameObject WEnemy(string name, CREATURETYPE type, CLASS cls, float hp, float melee, float magic, int units)
-    {
-        GameObject go = WUnit(name, true, type, cls, hp, melee, magic, units);
-        WMake("ProjectilePoint", go, new Vector3(0, 1.5f, 0.6f));
-        return go;
-    }
-
     /// <summary>
-    /// A unit: CharacterController, Animator, CombatStats, the controller (AIEnemy for an enemy,
-    /// ThirdPersonControllercs otherwise), Selectable and the HUD child. Arrays the inspector would
+    /// A unit: CharacterController, Animator, CombatStats, the controller (an enemy: AIEnemy, tag
+    /// teamfightall on layer 10; else ThirdPersonControllercs, tag Party), Selectable, the children
+    /// ProjectilePoint and HUD. Arrays the inspector would
     /// leave empty are empty, not null.
     /// </summary>
     static GameObject WUnit(string name, bool enemy, CREATURETYPE type, CLASS cls, float hp, float melee, float magic, int units)
@@ -265,10 +268,9 @@ static partial class Scenes
         }
         else
         {
-            ThirdPersonControllercs tpc = go.AddComponent<ThirdPersonControllercs>();
-            tpc.hitEffect = hit;
-            WMake("ProjectilePoint", go, new Vector3(0, 1.5f, 0.6f));
+            go.AddComponent<ThirdPersonControllercs>().hitEffect = hit;
         }
+        WMake("ProjectilePoint", go, new Vector3(0, 1.5f, 0.6f));
         go.AddComponent<Selectable>();
         WHud(go);
         go.tag = enemy ? "teamfightall" : "Party";
@@ -317,6 +319,7 @@ static partial class Scenes
         SphereCollider sc = go.AddComponent<SphereCollider>();
         sc.isTrigger = true;
         sc.radius = radius;
+        sc.center = Vector3.up; // the height of a body, so a rider on a mount touches it too
         return go;
     }
 
@@ -377,7 +380,7 @@ static partial class Scenes
         GameObject Ui(string name) => ui.FirstOrDefault(g => g.name == name);
 
         foreach (GameObject go in WScene.Values.Concat(WPre.Values))
-            foreach (AddUnitPanel hud in go.GetComponentsInChildren<AddUnitPanel>())
+            foreach (AddUnitPanel hud in go.GetComponentsInChildren<AddUnitPanel>(true))
                 hud.panelPrefab = UiPanel(go.tag == "Party" ? "Party" : "Enemy");
 
         if (WScene.TryGetValue("Godject", out GameObject god))
@@ -389,13 +392,11 @@ static partial class Scenes
             qm.InfoScreen = Ui("InfoScreen");
             qm.InfoLabel = Ui("InfoLabel")?.GetComponent<UILabel>();
         }
-        if (WScene.TryGetValue("SaveLoadManager", out GameObject slm))
-        {
-            SaveLoadManager manager = slm.GetComponent<SaveLoadManager>();
-            manager.prefabs.AddRange(WSaved);
-            if (UiInventory)
-                manager.prefabs.AddRange(UiInventory.Items.Concat(UiInventory.ArmyIcons));
-        }
+        // The kept manager gets the prefabs of this level it lacks too.
+        SaveLoadManager manager = World("SaveLoadManager").GetComponent<SaveLoadManager>();
+        IEnumerable<GameObject> saved = UiInventory ? WSaved.Concat(UiInventory.Items).Concat(UiInventory.ArmyIcons) : WSaved;
+        foreach (GameObject prefab in saved)
+            if (!manager.prefabs.Any(p => p && p.name == prefab.name)) manager.prefabs.Add(prefab);
     }
 
     // ---- small helpers ----
@@ -418,11 +419,10 @@ static partial class Scenes
         return go;
     }
 
-    /// <summary>Puts a root built by a maker into the scene at pos.</summary>
+    /// <summary>Puts a root built by a maker at pos.</summary>
     static GameObject WScenePut(GameObject go, Vector3 pos)
     {
         go.transform.position = pos;
-        WScene[go.name] = go;
         return go;
     }
 

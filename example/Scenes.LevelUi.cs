@@ -257,9 +257,9 @@ static partial class Scenes
 
     static UILabel ULabel(string name, Transform parent, string text) => UNode(name, parent, text).GetComponent<UILabel>();
 
-    static UiButton UButton(string name, Transform parent, string text, GameObject target, KeyCode key = KeyCode.None)
+    static ExampleButton UButton(string name, Transform parent, string text, GameObject target, KeyCode key = KeyCode.None)
     {
-        UiButton b = UAdd<UiButton>(name, parent, text);
+        ExampleButton b = UAdd<ExampleButton>(name, parent, text);
         b.target = target;
         b.key = key;
         return b;
@@ -271,7 +271,7 @@ static partial class Scenes
 /// UIKeyBinding, an event delegate): a click, or its key, shows or hides the target (the inventory,
 /// closing an open chest), opens an info screen, or toggles slow time ("Q" in the game's help).
 /// </summary>
-public class UiButton : MonoBehaviour
+public class ExampleButton : MonoBehaviour
 {
     public GameObject target;
     public KeyCode key = KeyCode.None;

@@ -24,7 +24,7 @@ static partial class Scenes
     ///              Exit = call Controller OnExit
     ///   LevelChooseMenu: Casual/Easy/Normal/Hard/Impossible = call Controller OnCasual ... OnImpossible,
     ///              Back = call Controller OnBack
-    ///   LoadTab: pick a slot with `set LoadTab/Slot1 true`; LoadButton = call LoadTab OnLoadFromTitlePage
+    ///   LoadTab: Slot1 is on; pick another with `set LoadTab/Slot2 true`; LoadButton = call LoadTab OnLoadFromTitlePage
     /// </summary>
     static void BuildTitle()
     {
@@ -47,7 +47,9 @@ static partial class Scenes
         {
             GameObject toggle = TitleNode(slot, loadTab.transform, null);
             toggle.tag = "LoadGameToggle";
-            toggle.AddComponent<UIToggle>().value = false;
+            UIToggle t = toggle.AddComponent<UIToggle>();
+            t.group = 1;
+            t.value = slot == TitleSlots[0];
             GameObject label = TitleNode(slot, toggle.transform, "--Empty--");
             label.tag = "LoadSlot";
         }

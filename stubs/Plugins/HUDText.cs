@@ -1,6 +1,7 @@
 // Stand-in for the HUDText add-on of the NGUI widget kit (a bought plug-in): floating combat text,
 // written from what the game's scripts call. Nothing floats on screen: each text is kept in
-// `entries` and printed as "HUDText <object name>: <text>".
+// `entries` and printed as "HUDText <name>: <text>", the name of the object it floats over
+// (its topmost parent, e.g. the unit whose HUD panel holds it).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,7 +24,7 @@ public class HUDText : MonoBehaviour
         string text;
         if (obj is float || obj is int || obj is double)
         {
-            long n = (long)System.Math.Round(System.Convert.ToDouble(obj));
+            long n = (long)System.Math.Round(System.Convert.ToDouble(obj), System.MidpointRounding.AwayFromZero);
             if (n == 0) return;
             text = n > 0 ? "+" + n : n.ToString();
         }
@@ -32,6 +33,8 @@ public class HUDText : MonoBehaviour
             text = obj == null ? "" : obj.ToString();
         }
         entries.Add(new Entry { text = text, color = c, stayDuration = stayDuration });
-        Engine.Print("HUDText " + gameObject.name + ": " + text);
+        Transform top = transform;
+        while (top.parent) top = top.parent;
+        Engine.Print("HUDText " + top.name + ": " + text);
     }
 }

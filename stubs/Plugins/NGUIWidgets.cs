@@ -56,7 +56,7 @@ public class UIScrollBar : UISlider
     protected override float Snap(float v)
     {
         if (mSteps < 2) return v;
-        return (float)System.Math.Round(v * (mSteps - 1)) / (mSteps - 1);
+        return (float)System.Math.Round(v * (mSteps - 1), System.MidpointRounding.AwayFromZero) / (mSteps - 1);
     }
 }
 
