@@ -83,7 +83,17 @@ public class Commands
                 if (w.Length != 2) return false;
                 if ((go = Find(w[1])) == null) return true;
                 if (Camera.main == null) { Engine.Print("no main camera to point with"); return true; }
+                // Aims at the highest point of the object (up to 2 units above its feet) that the camera sees unblocked.
                 Input.mousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
+                for (float up = 2f; up >= 0f; up -= 0.25f)
+                {
+                    Vector3 screen = Camera.main.WorldToScreenPoint(go.transform.position + Vector3.up * up);
+                    RaycastHit hit;
+                    if (!Physics.Raycast(Camera.main.ScreenPointToRay(screen), out hit)) continue;
+                    Transform t = hit.transform;
+                    while (t != null && t != go.transform) t = t.parent;
+                    if (t != null) { Input.mousePosition = screen; break; }
+                }
                 return true;
             case "show":
                 if (w.Length != 2 && w.Length != 3) return false;

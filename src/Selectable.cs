@@ -29,4 +29,11 @@ public class Selectable : MonoBehaviour
 		
 
 	}
+
+	// Clicking a party member selects it, or deselects it when it is already selected.
+	void OnClick()
+	{
+		if(tpc)
+			selectionManager.Add(tpc, gameObject);
+	}
 }

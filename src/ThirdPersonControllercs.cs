@@ -870,6 +870,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 			anim.SetBool("Dead", false);
 			
 			targetTransform = null;
+			Tanking = false;
 		}
 	}
 	
