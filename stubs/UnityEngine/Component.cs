@@ -20,10 +20,8 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component => m_GameObject.GetComponent<T>();
         public Component GetComponent(System.Type type) => m_GameObject.GetComponent(type);
         public T[] GetComponents<T>() where T : Component => m_GameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() where T : Component => m_GameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
             => m_GameObject.GetComponentsInChildren<T>(includeInactive);
-        public bool CompareTag(string t) => m_GameObject.tag == t;
 
         public void SendMessage(string methodName, SendMessageOptions options) => m_GameObject.SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -67,7 +65,6 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopAllCoroutines() => Engine.StopRoutines(this);
     }
 
     public class YieldInstruction { }

@@ -51,7 +51,6 @@ namespace UnityEngine
             Engine.Refresh(this);
         }
 
-        public bool CompareTag(string t) => tag == t;
         public AudioSource audio => GetComponent<AudioSource>();
         public Rigidbody rigidbody => GetComponent<Rigidbody>();
 
@@ -84,11 +83,6 @@ namespace UnityEngine
             var r = new List<T>();
             foreach (var c in comps) if (c is T t) r.Add(t);
             return r.ToArray();
-        }
-        public T GetComponentInChildren<T>() where T : Component
-        {
-            var all = GetComponentsInChildren<T>();
-            return all.Length > 0 ? all[0] : null;
         }
         /// Itself first, then its children depth first; inactive objects only if asked.
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
@@ -139,11 +133,5 @@ namespace UnityEngine
             foreach (var go in Engine.objects) if (go.tag == tag && go.activeInHierarchy) r.Add(go);
             return r.ToArray();
         }
-        public static GameObject FindWithTag(string tag)
-        {
-            var all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
     }
 }

@@ -82,8 +82,6 @@ namespace UnityEngine
         /// Moves along the object's own axes.
         public void Translate(Vector3 v) { position += rotation * v; }
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void LookAt(Vector3 worldPosition) { var d = worldPosition - position; if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d); }
-        public void LookAt(Transform target) => LookAt(target.position);
 
         public int childCount => kids.Count;
         public Transform GetChild(int index) => kids[index];
