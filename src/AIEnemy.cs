@@ -1250,8 +1250,6 @@ public class AIEnemy : MonoBehaviour
                 {
                     CombatStats summonedStats = StackToSummonOn.GetComponent<CombatStats>();
                     summonedStats.SummonAddToStack(myStats.totalMagicDamage);
-                    // Stacking adds the stack's whole leadership to the summoner's total.
-                    myStats.CurrentLeadershipSummoned += summonedStats.TotalLeadership;
                 }
             }
         }
@@ -1623,6 +1621,7 @@ public class AIEnemy : MonoBehaviour
         stats.InitialiseSummon(myStats.totalMagicDamage);
         AIEnemy ai = ret.GetComponent<AIEnemy>();
         ai.PlaySummonRitual(gameObject);
+        RecalulateCurrentLeadershipSummoned();
     }
     public void PlaySummonRitual(GameObject Summoner)
     {

@@ -492,11 +492,6 @@ public class CombatStats : MonoBehaviour {
 			}
 		}
 		
-		foreach (UISlider item in Healthbars)
-		{
-			item.value = Mathf.Clamp(Health/MaxHealth,0.0f,1.0f);
-		}
-		
 		if (ht)
 		{
 			if (healthChange < 0.0f)
@@ -636,6 +631,11 @@ public class CombatStats : MonoBehaviour {
 			{
 				Health = (total2 - (newUnits * MaxHealth));
 			}
+		}
+		
+		foreach (UISlider item in Healthbars)
+		{
+			item.value = Mathf.Clamp(Health/MaxHealth,0.0f,1.0f);
 		}
 	}
 	

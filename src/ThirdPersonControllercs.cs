@@ -1344,7 +1344,6 @@ public class ThirdPersonControllercs : MonoBehaviour {
 			} else {
 				CombatStats summonedStats = StackToSummonOn.GetComponent<CombatStats>();
 				summonedStats.SummonAddToStack(myStats.totalMagicDamage);
-				myStats.CurrentLeadershipSummoned += summonedStats.TotalLeadership;
 			}
 		} else if (st == ACTIONS.SUMMONHEAL) {
 			CombatStats friendlyStats = targetTransform.gameObject.GetComponent<CombatStats>();
@@ -1862,6 +1861,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 		summonedStats.InitialiseSummon(myStats.totalMagicDamage);
 		ThirdPersonControllercs tpc = newSummon.GetComponent<ThirdPersonControllercs>();
 		tpc.PlaySummonRitual(gameObject);
+		RecalulateCurrentLeadershipSummoned();
 		tpc.InCombat = InCombat;
 	}
 	

@@ -47,14 +47,15 @@ public class CombatRuleTests : GameTest
         Assert.Equal(max - 10, guardian.Health, 2);
         Assert.Equal((units - 1).ToString(), guardian.UnitsLabel.text);
 
-        // Mounted, the player keeps 1/(steed units + 1) of a hit; the steed takes the rest.
+        // Mounted, the player keeps 1/(steed units + 1) of a hit: a steed of 3 units takes 3/4.
         CombatStats player = Get<CombatStats>("Player1");
         CombatStats ogre = Get<CombatStats>("ogreMount");
         Assert.True(player.tpc.mounted);
-        float playerBefore = player.Health, ogreBefore = ogre.Health, share = ogre.units / (ogre.units + 1f);
+        ogre.ChangeUnits(3);
+        float playerBefore = player.Health, ogreBefore = ogre.Health;
         player.ChangeHealth(-40, DAMAGETYPE.PHYSICAL);
-        Assert.Equal(ogreBefore - 40 * share * (1 - ogre.currentPhysicalDefence), ogre.Health, 2);
-        Assert.Equal(playerBefore - 40 * (1 - share) * (1 - player.currentPhysicalDefence), player.Health, 2);
+        Assert.Equal(ogreBefore - 30 * (1 - ogre.currentPhysicalDefence), ogre.Health, 2);
+        Assert.Equal(playerBefore - 10 * (1 - player.currentPhysicalDefence), player.Health, 2);
 
         // The health bar shows the top unit after the overflow.
         Assert.Equal((max - 10) / max, guardian.Healthbars.Single().value, 3);
@@ -151,7 +152,7 @@ public class CombatRuleTests : GameTest
         Assert.Equal(golem.TotalLeadership, stats.CurrentLeadershipSummoned);
 
         // Levelled up until there is room for more: the next summon joins the same stack.
-        while (stats.TotalSummoningLeadership < stats.CurrentLeadershipSummoned + cost)
+        for (int i = 0; i < 20 && stats.TotalSummoningLeadership < stats.CurrentLeadershipSummoned + cost; i++)
             stats.AddExperience(200 * stats.charLevel * (stats.charLevel + 1) + 1 - stats.experience);
         float pooled = stats.totalMagicDamage + golem.Health + (golem.units - 1) * health;
         player.DoNextAction(true, null, ACTIONS.SUMMON);
