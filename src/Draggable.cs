@@ -194,12 +194,23 @@ public class Draggable : MonoBehaviour {
         if (!ignoreShift)
         {
             // Out of a chest or shop: the exchange window picks how many to take or buy and moves
-            // them itself.
-            if (fromChest && !toChest)
+            // them itself. It sells only armies; a shop sells other items whole, at their price.
+            if (fromChest && !toChest && (slot == Slot.Army || from.vendorType != InsideChest.VendorType.Shop))
             {
                 SendBack();
                 Inv().OpenExchange(from.gameObject, dest.gameObject);
                 return;
+            }
+            if (fromChest && !toChest)
+            {
+                int cost = priceOfOne * stacks;
+                if (cost > Inv().Gold)
+                {
+                    Inv().setHelpBox("Not enough gold!", false);
+                    SendBack();
+                    return;
+                }
+                Inv().BuyIt(cost);
             }
             // Shift splits a stack between the player's own slots.
             if (!fromChest && !toChest && ShiftHeld() && stacks > 1 && from
@@ -281,7 +292,15 @@ public class Draggable : MonoBehaviour {
         }
         else if (isDeployed && !wasDeployed && slot == Slot.Army && ArmyPrefab)
         {
+            // An army already in the party only gains these units (Party.CreatePartyMember) and
+            // its own icon shows them, so this icon goes.
+            bool joining = Party.party.checkIfArmyExists(ArmyPrefab);
             ArmyInstance = Inv().CreateArmy(ArmyPrefab, stacks, gameObject);
+            if (joining)
+            {
+                ArmyInstance = null;
+                RemoveIcon(true);
+            }
         }
 
         if (IsTagged(from, STAT_TAG) || IsTagged(dest, STAT_TAG))
