@@ -18,8 +18,6 @@ namespace UnityEngine
         public Rigidbody rigidbody => GetComponent<Rigidbody>();
 
         public T GetComponent<T>() where T : Component => m_GameObject.GetComponent<T>();
-        public Component GetComponent(System.Type type) => m_GameObject.GetComponent(type);
-        public T[] GetComponents<T>() where T : Component => m_GameObject.GetComponents<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component
             => m_GameObject.GetComponentsInChildren<T>(includeInactive);
 

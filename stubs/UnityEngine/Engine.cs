@@ -294,7 +294,7 @@ namespace UnityEngine
         }
 
         // ---- Instantiate ----
-        internal static Object Clone(Object original, bool place, Vector3 pos, Quaternion rot)
+        internal static Object Clone(Object original, Vector3 pos, Quaternion rot)
         {
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (src is null || src.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -303,8 +303,8 @@ namespace UnityEngine
             GameObject root = CloneTree(src, null, map, pairs);
             foreach (var p in pairs) CopyFields(p.from, p.to, map, 0);
             root.name = src.name + "(Clone)";
-            root.transform.position = place ? pos : src.transform.position;
-            root.transform.rotation = place ? rot : src.transform.rotation;
+            root.transform.position = pos;
+            root.transform.rotation = rot;
             Refresh(root);
             return map[original];
         }

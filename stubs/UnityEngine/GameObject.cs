@@ -12,17 +12,12 @@ namespace UnityEngine
         internal bool active = true, kept, prefab;
         readonly Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
             m_Transform = new Transform();
             Attach(m_Transform);
             Engine.objects.Add(this);
-        }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform => m_Transform;
@@ -50,9 +45,6 @@ namespace UnityEngine
             active = value;
             Engine.Refresh(this);
         }
-
-        public AudioSource audio => GetComponent<AudioSource>();
-        public Rigidbody rigidbody => GetComponent<Rigidbody>();
 
         internal void Attach(Component c) { c.m_GameObject = this; comps.Add(c); }
 

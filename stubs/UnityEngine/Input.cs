@@ -32,15 +32,12 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => now.Contains(key.ToString());
         public static bool GetKeyDown(KeyCode key) => Down(key.ToString());
         public static bool GetKeyUp(KeyCode key) => Up(key.ToString());
-        public static bool GetMouseButton(int button) => now.Contains("Mouse" + button);
         public static bool GetMouseButtonDown(int button) => Down("Mouse" + button);
         public static bool GetMouseButtonUp(int button) => Up("Mouse" + button);
         public static bool GetButton(string buttonName) => now.Contains("#" + buttonName);
         public static bool GetButtonDown(string buttonName) => Down("#" + buttonName);
-        public static bool GetButtonUp(string buttonName) => Up("#" + buttonName);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool anyKey => now.Count > 0;
     }
 
     public enum KeyCode

@@ -54,25 +54,14 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
-        public float speed { get; set; } = 1f;
         public void SetBool(string name, bool value) => values[name] = value;
         public bool GetBool(string name) => values.TryGetValue(name, out var v) && v is bool b && b;
         public void SetFloat(string name, float value) => values[name] = value;
         public float GetFloat(string name) => values.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => values[name] = value;
-        public int GetInteger(string name) => values.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public void SetTrigger(string name) => values[name] = true;
-        public void ResetTrigger(string name) => values[name] = false;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
     }
 
-    public struct AnimatorStateInfo
-    {
-        public bool IsName(string name) => false;
-        public float normalizedTime => 0f;
-        public float length => 0f;
-        public int nameHash => 0;
-    }
+    public struct AnimatorStateInfo { }
 
     public class Animation : Behaviour { }
 
@@ -90,11 +79,7 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        [SerializeField] float m_Volume = 1f;
-        public float volume { get => m_Volume; set => m_Volume = value; }
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; Engine.Print("AudioSource.Play: " + name); }
-        public void Stop() { isPlaying = false; }
+        public void Play() { Engine.Print("AudioSource.Play: " + name); }
     }
 
     public class AudioListener : Behaviour

@@ -34,8 +34,7 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-            => Engine.Clone(original, true, position, rotation);
-        public static Object Instantiate(Object original) => Engine.Clone(original, false, Vector3.zero, Quaternion.identity);
+            => Engine.Clone(original, position, rotation);
 
         /// Removes the object at the end of the frame (or after t seconds of game time).
         public static void Destroy(Object obj, float t = 0f) { Engine.ScheduleDestroy(obj, t); }
@@ -60,9 +59,6 @@ namespace UnityEngine
     {
         internal readonly Type[] types;
         public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        { types = new[] { requiredComponent, requiredComponent2, requiredComponent3 }; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

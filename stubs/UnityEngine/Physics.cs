@@ -8,7 +8,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     [Flags]
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
+    public enum CollisionFlags { None = 0, Below = 4, CollidedBelow = 4 }
 
     public class Collider : Component
     {
@@ -47,14 +47,10 @@ namespace UnityEngine
     {
         [SerializeField] Vector3 m_Center;
         [SerializeField] float m_Radius = 0.5f, m_Height = 2f;
-        CollisionFlags flags;
 
         public Vector3 center { get => m_Center; set => m_Center = value; }
         public float radius { get => m_Radius; set => m_Radius = value; }
         public float height { get => m_Height; set => m_Height = value; }
-        public bool isGrounded => (flags & CollisionFlags.Below) != 0;
-        public CollisionFlags collisionFlags => flags;
-        public Vector3 velocity { get; private set; }
 
         internal override void Shape(out Vector3 a, out Vector3 b, out float r)
         {
@@ -85,31 +81,22 @@ namespace UnityEngine
                 float top = Math.Max(ca.y, cb.y) + (float)Math.Sqrt(cr * cr - d2);
                 if (top <= oldBottom + 0.3f && top > ground) { ground = top; on = c; }
             }
-            flags = CollisionFlags.None;
+            var flags = CollisionFlags.None;
             if (ground > bottom + 1e-5f || (motion.y < 0f && ground >= bottom - 1e-5f))
             {
                 transform.position += Vector3.up * (ground - bottom);
                 flags = CollisionFlags.Below;
                 if (!(on is null))
-                    SendMessage("OnControllerColliderHit", new ControllerColliderHit(this, on, motion), SendMessageOptions.DontRequireReceiver);
+                    SendMessage("OnControllerColliderHit", new ControllerColliderHit(motion), SendMessageOptions.DontRequireReceiver);
             }
-            velocity = Time.deltaTime > 0f ? (transform.position - old) / Time.deltaTime : Vector3.zero;
             return flags;
         }
     }
 
     public class ControllerColliderHit
     {
-        internal ControllerColliderHit(CharacterController cc, Collider c, Vector3 motion)
-        {
-            controller = cc; collider = c; moveDirection = motion.normalized; moveLength = motion.magnitude;
-        }
-        public CharacterController controller { get; }
-        public Collider collider { get; }
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
+        internal ControllerColliderHit(Vector3 motion) { moveDirection = motion.normalized; }
         public Vector3 moveDirection { get; }
-        public float moveLength { get; }
     }
 
     public class Rigidbody : Component
@@ -124,11 +111,9 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
         public Collider collider { get; internal set; }
         public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
     }
 
     public static class Physics
@@ -147,8 +132,6 @@ namespace UnityEngine
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
             => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask);
 
         /// The nearest collider (triggers too) on the layers of the mask; one the ray starts inside is not hit.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -165,15 +148,13 @@ namespace UnityEngine
                 if (!RayCapsule(origin, d, a, b, r, out var t) || t > best) continue;
                 best = t; any = true;
                 var p = origin + d * t;
-                hitInfo = new RaycastHit { point = p, distance = t, collider = c, normal = (p - Closest(p, a, b)).normalized };
+                hitInfo = new RaycastHit { point = p, distance = t, collider = c };
             }
             return any;
         }
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
             => Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask);
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-            => Raycast(start, end - start, out _, (end - start).magnitude, layerMask);
 
         static Vector3 Closest(Vector3 p, Vector3 a, Vector3 b)
         {

@@ -1,7 +1,6 @@
 // Stand-in for the game engine's scripting API (headless: no rendering, no sound, no real physics),
 // written from what the game's scripts call. This file: Time, Application, PlayerPrefs,
 // QualitySettings, Debug and Screen.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -83,12 +82,7 @@ namespace UnityEngine
     {
         static string Text(object m) => m == null ? "Null" : m.ToString();
         public static void Log(object message) => Engine.Print(Text(message));
-        public static void Log(object message, Object context) => Engine.Print(Text(message));
-        public static void LogException(Exception exception) => Engine.LogException(exception);
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
     }
 
     public static class Screen

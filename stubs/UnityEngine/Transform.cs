@@ -18,7 +18,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 lossyScale => par is null ? ls : Vector3.Scale(par.lossyScale, ls);
 
         public Vector3 position
@@ -37,7 +36,6 @@ namespace UnityEngine
         public Vector3 up => rotation * Vector3.up;
 
         public Transform parent { get => par; set => SetParent(value, true); }
-        public Transform root { get { var t = this; while (!(t.par is null)) t = t.par; return t; } }
 
         /// Reparents; with worldPositionStays the world position, rotation and scale are kept.
         public void SetParent(Transform p, bool worldPositionStays = true)
@@ -77,7 +75,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         /// Moves along the object's own axes.
         public void Translate(Vector3 v) { position += rotation * v; }
@@ -86,7 +83,6 @@ namespace UnityEngine
         public int childCount => kids.Count;
         public Transform GetChild(int index) => kids[index];
         public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
-        public bool IsChildOf(Transform p) { for (var t = this; !(t is null); t = t.par) if (ReferenceEquals(t, p)) return true; return false; }
 
         /// A direct child by name (inactive ones too); "a/b" walks down.
         public Transform Find(string name)
