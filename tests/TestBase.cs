@@ -37,15 +37,11 @@ public abstract class GameTest : IDisposable
         MasterAudio.PlaylistMasterVolume = 1f;
         MasterAudio.played.Clear();
         Engine.Out = Output = new StringWriter();
-        RegisterScenes();
+        Scenes.Register();
         Engine.LoadFirstScene(0);
         commands = new Commands();
         Running = true;
     }
-
-    // The example's Scenes class is internal (no InternalsVisibleTo): its Register is called by name.
-    static readonly Action RegisterScenes = (Action)Delegate.CreateDelegate(typeof(Action),
-        typeof(Commands).Assembly.GetType("Scenes", true).GetMethod("Register"));
 
     /// <summary>Runs typed lines and returns what they printed.</summary>
     protected string Run(params string[] lines)

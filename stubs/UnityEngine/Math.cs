@@ -58,7 +58,8 @@ namespace UnityEngine
             float mag = Mathf.MoveTowards(cm, tm, maxMagnitudeDelta);
             if (angle <= maxRadiansDelta) return to * mag;
             var axis = Cross(from, to);
-            if (axis.sqrMagnitude < 1e-12f) axis = Math.Abs(from.y) < 0.99f ? Cross(from, up) : Cross(from, right);
+            // Opposite directions: turn about the part of up (or right) square to current, so a level turn stays level.
+            if (axis.sqrMagnitude < 1e-12f) axis = Math.Abs(from.y) < 0.99f ? up - from * from.y : right - from * from.x;
             return Quaternion.AngleAxis(maxRadiansDelta * Mathf.Rad2Deg, axis) * from * mag;
         }
     }
