@@ -38,7 +38,8 @@ static partial class Scenes
         return WPre.TryGetValue(name, out GameObject go) ? go : null;
     }
 
-    static void BuildLevel()
+    /// <summary>What both levels start with: the prefabs, the managers, and the party unless it was kept.</summary>
+    static void WStart()
     {
         bool partyKept = WBegin();
         WUnitPrefabs();
@@ -48,6 +49,11 @@ static partial class Scenes
             WPlayer();
             WPartyMember("Knight", new Vector3(3, 0, -2));
         }
+    }
+
+    static void BuildLevel()
+    {
+        WStart();
         // The level's mount (kept once made, like every unit). It is no party member: it carries
         // its rider and does not follow (a follower steed would teleport to its own rider while a
         // level change lifts the rider).
@@ -87,14 +93,7 @@ static partial class Scenes
 
     static void BuildPortalLevel()
     {
-        bool partyKept = WBegin();
-        WUnitPrefabs();
-        WManagers();
-        if (!partyKept)
-        {
-            WPlayer();
-            WPartyMember("Knight", new Vector3(3, 0, -2));
-        }
+        WStart();
         // The last quest: its kill opens the ending.
         WTwin(() => WSpawner("SpawnLeviathon", "Leviathon", 10, 26), new Vector3(0, 0, 20));
         WFinish();
