@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The level's UI (scenes 1 and 2), built in code as the editor would have saved it, and linked by
-/// SCENES-WORLD's WFinish to the world. "UI Root" (HUD, quest and info windows, menu with the save,
+/// WFinish (Scenes.Level.cs) to the world. "UI Root" (HUD, quest and info windows, menu with the save,
 /// load and settings panels) and "Inventory" (the inventory window) are kept across loads, as the
 /// kept Godject, Player1 and Inventory point at them; they and the prefabs are built on the first
 /// build only. "LevelHud" (minimap, time bar) goes with its scene. Played with typed lines, e.g.:
