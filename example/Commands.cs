@@ -7,7 +7,7 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// Runs one typed line (see JOBS.md): it does what the engine and NGUI would deliver for it.
+/// Runs one typed line (see the README's table of typed lines): it does what the engine and NGUI would deliver for it.
 /// Every line that cannot be done prints why; an exception thrown by a script is printed, as the
 /// engine logs it, and the session goes on.
 /// </summary>
@@ -18,12 +18,9 @@ public class Commands
     const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance
         | BindingFlags.Static | BindingFlags.DeclaredOnly;
 
-    public Commands() { }
-
     /// <summary>Runs the line; false once the session ends (quit or Application.Quit).</summary>
     public bool Run(string line)
     {
-        if (line == null) return false;
         string[] w = Split(line.Trim());
         if (w.Length == 0 || w[0].StartsWith("#")) return !Engine.QuitRequested;
         if (w[0] == "quit") return false;
@@ -50,11 +47,11 @@ public class Commands
                 Frames(Math.Max(1, (int)Math.Round(s / FrameTime)));
                 return true;
             case "click":
-                if (w.Length == 2 && (go = Find(w[1])) != null) Send(go, w[1], "OnClick", null);
+                if (w.Length == 2 && (go = Find(w[1])) != null) Send(go, "OnClick", null);
                 return w.Length == 2;
             case "call":
                 if (w.Length < 3) return false;
-                if ((go = Find(w[1])) != null) Send(go, w[1], w[2], w.Length > 3 ? Arg(string.Join(" ", w.Skip(3))) : null);
+                if ((go = Find(w[1])) != null) Send(go, w[2], w.Length > 3 ? Arg(string.Join(" ", w.Skip(3))) : null);
                 return true;
             case "set":
                 if (w.Length != 3) return false;
@@ -64,7 +61,7 @@ public class Commands
                 GameObject slot = Find(w[2]);
                 if ((go = Find(w[1])) == null || slot == null) return true;
                 go.transform.parent = slot.transform;
-                Send(go, w[1], "OnDragEnd", null);
+                Send(go, "OnDragEnd", null);
                 return true;
             case "key":
                 if (w.Length != 2 || !Press(w[1], true)) return false;
@@ -136,7 +133,7 @@ public class Commands
     {
         string[] parts = path.Split('/');
         foreach (bool inactive in new[] { false, true })
-            foreach (GameObject go in Engine.AllObjects(inactive).ToList())
+            foreach (GameObject go in Engine.AllObjects(inactive))
                 if (go.name == parts[0])
                 {
                     Transform t = Walk(go.transform, parts, 1, inactive);
@@ -159,26 +156,20 @@ public class Commands
         return null;
     }
 
-    /// <summary>SendMessage, once a component of the object has a method of that name.</summary>
-    static void Send(GameObject go, string path, string method, object arg)
+    /// <summary>SendMessage; the engine prints a line when no script of the object answers.</summary>
+    static void Send(GameObject go, string method, object arg)
     {
-        bool found = go.GetComponents<MonoBehaviour>().Any(c => c != null && HasMethod(c.GetType(), method));
-        if (!found) { Engine.Print("no receiver for " + method + " on " + path); return; }
-        if (arg == null) go.SendMessage(method, SendMessageOptions.DontRequireReceiver);
-        else go.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
+        if (arg == null) go.SendMessage(method);
+        else go.SendMessage(method, arg);
     }
 
-    static bool HasMethod(Type t, string method) => t != null && (t.GetMethods(Members).Any(m => m.Name == method) || HasMethod(t.BaseType, method));
-
-    /// <summary>Sets a slider's, scroll bar's or toggle's value as the user would, without its handler.</summary>
+    /// <summary>Sets a slider's (a scroll bar is one too) or toggle's value as the user would, without its handler.</summary>
     static bool SetValue(GameObject go, string path, string value)
     {
         bool isFloat = float.TryParse(value, NumberStyles.Float, Inv, out float f);
-        UIScrollBar bar = go.GetComponent<UIScrollBar>();
         UISlider slider = go.GetComponent<UISlider>();
         UIToggle toggle = go.GetComponent<UIToggle>();
-        if (bar != null) { if (!isFloat) return false; bar.value = f; }
-        else if (slider != null) { if (!isFloat) return false; slider.value = f; }
+        if (slider != null) { if (!isFloat) return false; slider.value = f; }
         else if (toggle != null) { if (value != "true" && value != "false") return false; toggle.value = value == "true"; }
         else Engine.Print("no slider, scroll bar or toggle on " + path);
         return true;
@@ -187,7 +178,7 @@ public class Commands
     static bool Press(string key, bool down)
     {
         if (key.Length == 6 && key.StartsWith("Mouse") && key[5] >= '0' && key[5] <= '2') Input.SetMouseButton(key[5] - '0', down);
-        else if (key == "Jump" || key == "Fire1" || key == "Fire2" || key == "Fire3") Input.SetButton(key, down);
+        else if (key == "Jump" || key == "Fire2") Input.SetButton(key, down);
         else if (key.Length == 1 && char.IsDigit(key[0])) Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), "Alpha" + key), down);
         else if (!char.IsDigit(key[0]) && Enum.TryParse(key, true, out KeyCode code)) Input.SetKey(code, down);
         else return false;

@@ -7,7 +7,8 @@ using UnityEngine;
 /// editor would have saved it, then the level's UI (BuildLevelUi, Scenes.LevelUi.cs). Art and
 /// effects are empty placeholder objects. Objects the game keeps across loads (Godject, the
 /// SaveLoadManager, the camera rig, Player1 and its party) are built on the first load only: a later
-/// copy would destroy itself anyway.
+/// copy would destroy itself anyway. The world prefabs are built once too, on the first build that
+/// needs them (the engine keeps prefabs across loads).
 ///
 /// Scene 1 map (the player starts mounted on ogreMount at StartPosition (0,0,0), looking along +z;
 /// the axes move the whole party along the camera's view, about 6 units a second):
@@ -20,7 +21,7 @@ using UnityEngine;
 /// </summary>
 static partial class Scenes
 {
-    /// <summary>World objects and world prefabs of the current build, by name.</summary>
+    /// <summary>World objects of the current build and world prefabs of all builds, by name.</summary>
     static readonly Dictionary<string, GameObject> WScene = new Dictionary<string, GameObject>();
     static readonly Dictionary<string, GameObject> WPre = new Dictionary<string, GameObject>();
     /// <summary>Prefabs a load can instantiate (SaveLoadManager.prefabs).</summary>
@@ -32,17 +33,17 @@ static partial class Scenes
         return WScene.TryGetValue(name, out GameObject go) && go ? go : GameObject.Find(name);
     }
 
-    /// <summary>The world prefab of this build with that name, or null.</summary>
+    /// <summary>The world prefab with that name, or null.</summary>
     static GameObject WorldPrefab(string name)
     {
         return WPre.TryGetValue(name, out GameObject go) ? go : null;
     }
 
-    /// <summary>What both levels start with: the prefabs, the managers, and the party unless it was kept.</summary>
+    /// <summary>What both levels start with: the prefabs once, the managers, and the party unless it was kept.</summary>
     static void WStart()
     {
         bool partyKept = WBegin();
-        WUnitPrefabs();
+        if (WPre.Count == 0) WUnitPrefabs();
         WManagers();
         if (!partyKept)
         {
@@ -103,8 +104,12 @@ static partial class Scenes
     static bool WBegin()
     {
         WScene.Clear();
-        WPre.Clear();
-        WSaved.Clear();
+        if (WPre.Values.Any(p => !p))
+        {
+            // An engine reset (a program start in the tests) destroyed the prefabs of earlier builds.
+            WPre.Clear();
+            WSaved.Clear();
+        }
         return ThirdPersonControllercs.tpcPlayer;
     }
 
@@ -121,7 +126,7 @@ static partial class Scenes
         prefabs.Selector = WEffect("Selector");
         prefabs.ShieldBreak = WEffect("ShieldBreak");
         prefabs.Purge = WEffect("Purge");
-        prefabs.GenericSpawn = WSaveTwin(WSpawner("GenericSpawn", null, 8, -1));
+        prefabs.GenericSpawn = WorldPrefab("GenericSpawn") ?? WSaveTwin(WSpawner("GenericSpawn", null, 8, -1));
 
         LevelSettings settings = WMake("LevelSettings", null, Vector3.zero).AddComponent<LevelSettings>();
         settings.subLevelEntrances.Add(start.transform);
@@ -161,7 +166,7 @@ static partial class Scenes
         SaveThis save = player.AddComponent<SaveThis>();
         save.LoadTpye = SaveThis.LOADTYPE.ALWAYSEXISTS;
         save.prefabName = "Player1";
-        WSaved.Add(WPrefab(new GameObject("Player1"))); // never instantiated: a load reuses the scene's Player1
+        if (!WorldPrefab("Player1")) WSaved.Add(WPrefab(new GameObject("Player1"))); // never instantiated: a load reuses the scene's Player1
 
         if (!MouseOrbitImproved.persist)
         {
@@ -361,7 +366,7 @@ static partial class Scenes
         return go;
     }
 
-    /// <summary>An empty placeholder effect prefab (one per name and build).</summary>
+    /// <summary>An empty placeholder effect prefab (one per name).</summary>
     static GameObject WEffect(string name)
     {
         return WorldPrefab(name) ?? WPrefab(WMake(name, null, Vector3.zero));
@@ -373,28 +378,24 @@ static partial class Scenes
     /// </summary>
     static void WFinish()
     {
-        var before = new HashSet<GameObject>(Engine.AllObjects(true));
         BuildLevelUi();
-        var ui = Engine.AllObjects(true).Where(g => !before.Contains(g)).ToList();
-        GameObject Ui(string name) => ui.FirstOrDefault(g => g.name == name);
 
         foreach (GameObject go in WScene.Values.Concat(WPre.Values))
             foreach (AddUnitPanel hud in go.GetComponentsInChildren<AddUnitPanel>(true))
-                hud.panelPrefab = UiPanel(go.tag == "Party" ? "Party" : "Enemy");
+                hud.panelPrefab = go.tag == "Party" ? uPartyPanel : uEnemyPanel;
 
         if (WScene.TryGetValue("Godject", out GameObject god))
         {
             god.GetComponent<Party>().thePlayer = World("Player1");
-            god.GetComponent<Party>().CharacterSheet = Ui("CharacterSheet")?.GetComponent<UILabel>();
-            god.GetComponent<GameEventHandler>().inventory = UiInventory;
+            god.GetComponent<Party>().CharacterSheet = uInventory.CharacterSheet;
+            god.GetComponent<GameEventHandler>().inventory = uInventory;
             QuestManager qm = god.GetComponent<QuestManager>();
-            qm.InfoScreen = Ui("InfoScreen");
-            qm.InfoLabel = Ui("InfoLabel")?.GetComponent<UILabel>();
+            qm.InfoScreen = uRoot.transform.Find("InfoScreen").gameObject;
+            qm.InfoLabel = uRoot.transform.Find("InfoScreen/InfoLabel").GetComponent<UILabel>();
         }
         // The kept manager gets the prefabs of this level it lacks too.
         SaveLoadManager manager = World("SaveLoadManager").GetComponent<SaveLoadManager>();
-        IEnumerable<GameObject> saved = UiInventory ? WSaved.Concat(UiInventory.Items).Concat(UiInventory.ArmyIcons) : WSaved;
-        foreach (GameObject prefab in saved)
+        foreach (GameObject prefab in WSaved.Concat(uInventory.Items).Concat(uInventory.ArmyIcons))
             if (!manager.prefabs.Any(p => p && p.name == prefab.name)) manager.prefabs.Add(prefab);
     }
 
@@ -442,11 +443,16 @@ static partial class Scenes
         return go;
     }
 
-    /// <summary>A saved scene object and its prefab, both made by make.</summary>
+    /// <summary>A saved scene object made by make, and its prefab (made by make too, on the first build).</summary>
     static GameObject WTwin(System.Func<GameObject> make, Vector3 pos)
     {
-        GameObject prefab = WSaveTwin(make());
         GameObject go = WScenePut(make(), pos);
+        GameObject prefab = WorldPrefab(go.name);
+        if (!prefab)
+        {
+            prefab = WSaveTwin(make());
+            WScene[go.name] = go; // the prefab's make took the name over
+        }
         WSave(go, prefab);
         return go;
     }

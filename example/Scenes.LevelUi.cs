@@ -23,20 +23,15 @@ static partial class Scenes
     static GameObject uRoot;
     static Inventory uInventory;
     static HelpBox uHelp;
-    static readonly Dictionary<string, GameObject> UPanels = new Dictionary<string, GameObject>();
-
-    /// <summary>The live Inventory (kept after the first build).</summary>
-    static Inventory UiInventory => uInventory;
-
-    /// <summary>HUD panel prefab for AddUnitPanel: "Enemy" (TankIt, Weaken, Summon) or "Party" (Purge, Special).</summary>
-    static GameObject UiPanel(string kind) => UPanels.TryGetValue(kind, out GameObject p) ? p : null;
+    /// <summary>HUD panel prefabs for AddUnitPanel: an enemy's (TankIt, Weaken, Summon) and a party unit's (Purge, Special).</summary>
+    static GameObject uEnemyPanel, uPartyPanel;
 
     static void BuildLevelUi()
     {
         if (!uRoot)
         {
-            UPanels["Enemy"] = UHudPanel("EnemyPanel", typeof(TankIt), typeof(Weaken), typeof(Summon));
-            UPanels["Party"] = UHudPanel("PartyPanel", typeof(Purge), typeof(Special));
+            uEnemyPanel = UHudPanel("EnemyPanel", typeof(TankIt), typeof(Weaken), typeof(Summon));
+            uPartyPanel = UHudPanel("PartyPanel", typeof(Purge), typeof(Special));
             uRoot = UKeptUi();
             Object.DontDestroyOnLoad(uRoot);
         }
@@ -96,9 +91,9 @@ static partial class Scenes
         GameObject menu = UNode("GameMenu", root);
         UButton("MenuButton", root, "Menu", menu, KeyCode.Escape);
         Transform save = UMenuPanel("SavePanel", menu);
-        save.gameObject.AddComponent<SettingsSave>().statusLabel = USlots(save, "SaveGameToggle", "SaveSlot", 2);
+        save.gameObject.AddComponent<SettingsSave>().statusLabel = USlots(save, "SaveGameToggle", "SaveSlot", 2, "SaveStatus");
         Transform load = UMenuPanel("LoadPanel", menu);
-        load.gameObject.AddComponent<SettingsLoad>().statusLabel = USlots(load, "LoadGameToggle", "LoadSlot", 3);
+        load.gameObject.AddComponent<SettingsLoad>().statusLabel = USlots(load, "LoadGameToggle", "LoadSlot", 3, "LoadStatus");
 
         Transform settings = UMenuPanel("SettingsPanel", menu);
         UISlider difficulty = UAdd<UISlider>("DifficultySlider", settings);
@@ -127,8 +122,8 @@ static partial class Scenes
         return panel.transform;
     }
 
-    /// <summary>Toggles Slot1..Slot3 (the file names), each with a label of the same name; returns the status label.</summary>
-    static UILabel USlots(Transform panel, string toggleTag, string labelTag, int group)
+    /// <summary>Toggles Slot1..Slot3 (the file names), each with a label of the same name, and the status label.</summary>
+    static UILabel USlots(Transform panel, string toggleTag, string labelTag, int group, string status)
     {
         foreach (string slot in TitleSlots)
         {
@@ -137,7 +132,7 @@ static partial class Scenes
             toggle.value = slot == TitleSlots[0];
             UNode(slot, toggle.transform, "--Empty--", labelTag);
         }
-        return ULabel(panel.name == "SavePanel" ? "SaveStatus" : "LoadStatus", panel, "");
+        return ULabel(status, panel, "");
     }
 
     /// <summary>

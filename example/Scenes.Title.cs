@@ -32,43 +32,23 @@ static partial class Scenes
         MainMenu menu = controller.AddComponent<MainMenu>();
         Transform root = new GameObject("UI Root").transform;
 
-        GameObject first = TitleNode("FirstMenu", root, null);
-        TitleNode("NewGame", first.transform, "New Game");
-        TitleNode("LoadGame", first.transform, "Load");
-        TitleNode("Exit", first.transform, "Exit");
+        GameObject first = UNode("FirstMenu", root);
+        UNode("NewGame", first.transform, "New Game");
+        UNode("LoadGame", first.transform, "Load");
+        UNode("Exit", first.transform, "Exit");
 
-        GameObject choose = TitleNode("LevelChooseMenu", root, null);
+        GameObject choose = UNode("LevelChooseMenu", root);
         foreach (string level in new[] { "Casual", "Easy", "Normal", "Hard", "Impossible", "Back" })
-            TitleNode(level, choose.transform, level);
+            UNode(level, choose.transform, level);
         choose.SetActive(false);
 
-        GameObject loadTab = TitleNode("LoadTab", root, null);
-        foreach (string slot in TitleSlots)
-        {
-            GameObject toggle = TitleNode(slot, loadTab.transform, null);
-            toggle.tag = "LoadGameToggle";
-            UIToggle t = toggle.AddComponent<UIToggle>();
-            t.group = 1;
-            t.value = slot == TitleSlots[0];
-            GameObject label = TitleNode(slot, toggle.transform, "--Empty--");
-            label.tag = "LoadSlot";
-        }
-        SettingsLoad load = loadTab.AddComponent<SettingsLoad>();
-        load.statusLabel = TitleNode("StatusLabel", loadTab.transform, "").GetComponent<UILabel>();
-        TitleNode("LoadButton", loadTab.transform, "Load");
+        GameObject loadTab = UNode("LoadTab", root);
+        loadTab.AddComponent<SettingsLoad>().statusLabel = USlots(loadTab.transform, "LoadGameToggle", "LoadSlot", 1, "StatusLabel");
+        UNode("LoadButton", loadTab.transform, "Load");
         loadTab.SetActive(false);
 
         menu.FirstMenu = first;
         menu.LevelChooseMenu = choose;
         menu.LoadTab = loadTab;
-    }
-
-    /// <summary>A child object; with a text it carries a UILabel showing it.</summary>
-    static GameObject TitleNode(string name, Transform parent, string text)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent;
-        if (text != null) go.AddComponent<UILabel>().text = text;
-        return go;
     }
 }

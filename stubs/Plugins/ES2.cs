@@ -21,7 +21,7 @@ public static class ES2
     public static void Save<T>(T param, string identifier)
     {
         string path, tag;
-        Split(identifier, out path, out tag, true);
+        Split(identifier, out path, out tag);
         List<string[]> lines = File.Exists(path) ? Read(path) : new List<string[]>();
         string[] line = { tag, TypeName(typeof(T)), Write(param) };
         int i = lines.FindIndex(l => l[0] == tag);
@@ -52,29 +52,20 @@ public static class ES2
         c.localScale = V3(parts[2]);
     }
 
-    /// <summary>"file": the file exists; "file?tag=name": the file holds that tag.</summary>
-    public static bool Exists(string identifier)
+    /// <summary>The file exists.</summary>
+    public static bool Exists(string file)
     {
-        string path, tag;
-        Split(identifier, out path, out tag, false);
-        if (!File.Exists(path)) return false;
-        return tag == null || Read(path).Exists(l => l[0] == tag);
+        return File.Exists(Path.Combine(Application.persistentDataPath, file));
     }
 
-    // "file?tag=name" -> full path and tag (null when there is none).
-    static void Split(string identifier, out string path, out string tag, bool needTag)
+    // "file?tag=name" -> full path and tag.
+    static void Split(string identifier, out string path, out string tag)
     {
-        int q = identifier.IndexOf('?');
-        string file = q < 0 ? identifier : identifier.Substring(0, q);
-        tag = null;
-        if (q >= 0)
-        {
-            foreach (string p in identifier.Substring(q + 1).Split('&'))
-                if (p.StartsWith("tag=")) tag = p.Substring(4);
-        }
-        if (needTag && string.IsNullOrEmpty(tag))
+        int q = identifier.IndexOf("?tag=", StringComparison.Ordinal);
+        if (q < 0 || q + 5 == identifier.Length)
             throw new ArgumentException("ES2 stand-in: no ?tag= in \"" + identifier + "\"");
-        path = Path.Combine(Application.persistentDataPath, file);
+        tag = identifier.Substring(q + 5);
+        path = Path.Combine(Application.persistentDataPath, identifier.Substring(0, q));
     }
 
     static List<string[]> Read(string path)
@@ -95,7 +86,7 @@ public static class ES2
     static string Find(string identifier, Type type)
     {
         string path, tag;
-        Split(identifier, out path, out tag, true);
+        Split(identifier, out path, out tag);
         if (!File.Exists(path))
             throw new FileNotFoundException("ES2 stand-in: no file \"" + path + "\" (loading \"" + identifier + "\")", path);
         string[] line = Read(path).Find(l => l[0] == tag);

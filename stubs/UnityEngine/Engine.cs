@@ -251,6 +251,7 @@ namespace UnityEngine
                 if (destroys[i].at <= Time.t + 1e-5) { var o = destroys[i].obj; destroys.RemoveAt(i); DestroyNow(o); }
                 else i++;
             }
+            objects.RemoveAll(o => o.destroyed);
         }
 
         internal static void DestroyNow(Object o)
@@ -272,7 +273,6 @@ namespace UnityEngine
                     foreach (var c in go.comps) { c.destroyed = true; if (c is MonoBehaviour b) StopRoutines(b); }
                 }
                 g.transform.Detach();
-                objects.RemoveAll(x => x.destroyed);
             }
             else if (o is Component c && !(c is Transform))
             {

@@ -65,14 +65,10 @@ namespace UnityEngine
 
     public class Animation : Behaviour { }
 
-    public class Renderer : Component
+    public class TrailRenderer : Component
     {
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-    }
-
-    public class TrailRenderer : Renderer
-    {
         [SerializeField] float m_Time = 5f;
         public float time { get => m_Time; set => m_Time = value; }
     }

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     [Flags]
-    public enum CollisionFlags { None = 0, Below = 4, CollidedBelow = 4 }
+    public enum CollisionFlags { None = 0, CollidedBelow = 4 }
 
     public class Collider : Component
     {
@@ -85,7 +85,7 @@ namespace UnityEngine
             if (ground > bottom + 1e-5f || (motion.y < 0f && ground >= bottom - 1e-5f))
             {
                 transform.position += Vector3.up * (ground - bottom);
-                flags = CollisionFlags.Below;
+                flags = CollisionFlags.CollidedBelow;
                 if (!(on is null))
                     SendMessage("OnControllerColliderHit", new ControllerColliderHit(motion), SendMessageOptions.DontRequireReceiver);
             }

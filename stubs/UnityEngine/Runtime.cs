@@ -74,7 +74,7 @@ namespace UnityEngine
     {
         static int level = 3;
         public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { level = Mathf.Clamp(index, 0, 5); }
+        public static void SetQualityLevel(int index) { level = Mathf.Clamp(index, 0, 5); }
         internal static void Reset() { level = 3; }
     }
 

@@ -18,7 +18,7 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 lossyScale => par is null ? ls : Vector3.Scale(par.lossyScale, ls);
+        internal Vector3 lossyScale => par is null ? ls : Vector3.Scale(par.lossyScale, ls);
 
         public Vector3 position
         {
@@ -35,23 +35,22 @@ namespace UnityEngine
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
 
-        public Transform parent { get => par; set => SetParent(value, true); }
-
-        /// Reparents; with worldPositionStays the world position, rotation and scale are kept.
-        public void SetParent(Transform p, bool worldPositionStays = true)
+        /// Reparenting keeps the world position, rotation and scale.
+        public Transform parent
         {
-            if (ReferenceEquals(p, par)) return;
-            for (var k = p; !(k is null); k = k.par) if (ReferenceEquals(k, this)) return;
-            Vector3 wp = position, wsc = lossyScale;
-            Quaternion wr = rotation;
-            Attach(p);
-            if (worldPositionStays)
+            get => par;
+            set
             {
+                if (ReferenceEquals(value, par)) return;
+                for (var k = value; !(k is null); k = k.par) if (ReferenceEquals(k, this)) return;
+                Vector3 wp = position, wsc = lossyScale;
+                Quaternion wr = rotation;
+                Attach(value);
                 position = wp; rotation = wr;
-                if (!(p is null)) { var s = p.lossyScale; wsc = new Vector3(Div(wsc.x, s.x), Div(wsc.y, s.y), Div(wsc.z, s.z)); }
+                if (!(value is null)) { var s = value.lossyScale; wsc = new Vector3(Div(wsc.x, s.x), Div(wsc.y, s.y), Div(wsc.z, s.z)); }
                 ls = wsc;
+                Engine.Refresh(gameObject);
             }
-            Engine.Refresh(gameObject);
         }
 
         internal void Attach(Transform p)
@@ -64,12 +63,12 @@ namespace UnityEngine
 
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
-        public Vector3 TransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p)
         {
             var v = lp + lr * Vector3.Scale(ls, p);
             return par is null ? v : par.TransformPoint(v);
         }
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             var v = Quaternion.Inverse(lr) * ((par is null ? p : par.InverseTransformPoint(p)) - lp);
             return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
