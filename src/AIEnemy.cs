@@ -1617,7 +1617,6 @@ public class AIEnemy : MonoBehaviour
         // its prefab by name and stack onto it instead of spawning another.
         ret.name = ret.name.Replace("(Clone)", string.Empty);
         CombatStats stats = ret.GetComponent<CombatStats>();
-        myStats.CurrentLeadershipSummoned += stats.leadershipPerUnit;
         stats.InitialiseSummon(myStats.totalMagicDamage);
         AIEnemy ai = ret.GetComponent<AIEnemy>();
         ai.PlaySummonRitual(gameObject);

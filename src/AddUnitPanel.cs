@@ -19,15 +19,6 @@ public class AddUnitPanel : MonoBehaviour {
     {
         CombatStats stats = transform.parent ? transform.parent.GetComponent<CombatStats>() : null;
 
-        if (child)
-        {
-            // Already made (a rerun while the first one was pending): only hand it over.
-            if (stats)
-            {
-                stats.HUDPanel = child;
-            }
-            yield break;
-        }
         if (!panelPrefab)
         {
             Debug.Log("No HUD panel prefab on " + gameObject.name);

@@ -50,14 +50,6 @@ public class Draggable : MonoBehaviour {
         {
             inventory = Inventory.Inv;
         }
-        if (!CharacterSheet && inventory)
-        {
-            CharacterSheet = inventory.CharacterSheet;
-        }
-        if (!PlayerStats && Party.party && Party.party.thePlayer)
-        {
-            PlayerStats = Party.party.thePlayer.GetComponent<CombatStats>();
-        }
         // An icon that starts inside a slot belongs to it.
         if (transform.parent)
         {
@@ -146,8 +138,8 @@ public class Draggable : MonoBehaviour {
     }
 
     /// <summary>
-    /// How many units of this army the player's leadership can lead: an army's baseLeadership is
-    /// the cost of one unit, as in Inventory.CreateRandomItem.
+    /// How many more units of this army the player's leadership can lead: an army's baseLeadership
+    /// is the cost of one unit, as in Inventory.CreateRandomItem.
     /// </summary>
     public int GetMaxUnitsFromLeadership()
     {
@@ -161,7 +153,18 @@ public class Draggable : MonoBehaviour {
             Debug.Log(gameObject.name + " has no army prefab with a leadership cost");
             return 0;
         }
-        return (int)(Inv().GetPlayerLeadership() / armyStats.baseLeadership);
+        int maxUnits = (int)(Inv().GetPlayerLeadership() / armyStats.baseLeadership);
+        // The units join an army of this kind already in the party, so it leaves room for fewer.
+        GameObject deployed = Party.party.checkIfArmyExists(ArmyPrefab);
+        if (deployed)
+        {
+            maxUnits -= deployed.GetComponent<CombatStats>().units;
+        }
+        if (maxUnits < 0)
+        {
+            maxUnits = 0;
+        }
+        return maxUnits;
     }
 
     /// <summary>
@@ -214,7 +217,7 @@ public class Draggable : MonoBehaviour {
             }
             // Shift splits a stack between the player's own slots.
             if (!fromChest && !toChest && ShiftHeld() && stacks > 1 && from
-                && !IsTagged(from, DEPLOYED_TAG))
+                && !IsTagged(from, DEPLOYED_TAG) && !IsTagged(dest, DEPLOYED_TAG))
             {
                 SendBack();
                 Inv().OpenExchange(from.gameObject, dest.gameObject);
@@ -285,7 +288,13 @@ public class Draggable : MonoBehaviour {
         bool isDeployed = IsTagged(dest, DEPLOYED_TAG);
         if (wasDeployed && !isDeployed && ArmyInstance)
         {
-            // The units stay on the icon; the army itself leaves the world.
+            // The units stay on the icon; the army itself leaves the world, and the selection.
+            SelectionManager selection = Party.party.GetComponent<SelectionManager>();
+            ThirdPersonControllercs armyTpc = ArmyInstance.GetComponent<ThirdPersonControllercs>();
+            if (selection.Hastpc(armyTpc))
+            {
+                selection.Remove(armyTpc);
+            }
             Inv().RemoveArmy(ArmyInstance);
             Destroy(ArmyInstance);
             ArmyInstance = null;
@@ -295,11 +304,14 @@ public class Draggable : MonoBehaviour {
             // An army already in the party only gains these units (Party.CreatePartyMember) and
             // its own icon shows them, so this icon goes.
             bool joining = Party.party.checkIfArmyExists(ArmyPrefab);
-            ArmyInstance = Inv().CreateArmy(ArmyPrefab, stacks, gameObject);
+            GameObject army = Inv().CreateArmy(ArmyPrefab, stacks, gameObject);
             if (joining)
             {
-                ArmyInstance = null;
                 RemoveIcon(true);
+            }
+            else
+            {
+                ArmyInstance = army;
             }
         }
 

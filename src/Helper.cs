@@ -6,23 +6,11 @@ using UnityEngine;
 public static class Helper
 {
 	/// <summary>
-	/// Searches everything below parent, depth first, inactive children included, and returns the
-	/// first Transform with that name. parent itself is not checked. Returns null when none.
+	/// The first Transform with that name at or below parent, depth first, or null.
 	/// </summary>
 	public static Transform FindInChildren(GameObject parent, string name)
 	{
-		foreach (Transform child in parent.transform)
-		{
-			if (child.name == name)
-			{
-				return child;
-			}
-			Transform found = FindInChildren(child.gameObject, name);
-			if (found)
-			{
-				return found;
-			}
-		}
-		return null;
+		GameObject found = ThirdPersonControllercs.getChildGameObject(parent, name);
+		return found ? found.transform : null;
 	}
 }

@@ -33,6 +33,7 @@ public class Selectable : MonoBehaviour
 	// Clicking a party member selects it, or deselects it when it is already selected.
 	void OnClick()
 	{
+		GameEventHandler.GE.LeftButtonHandled = true;
 		if(tpc)
 			selectionManager.Add(tpc, gameObject);
 	}

@@ -101,7 +101,6 @@ public class SpawnEnemy : MonoBehaviour {
 	{
 		if (spawnedUnitIsDead)
 		{
-			spawned = true;
 			Respawn = null;
 		}
 	}

@@ -1856,8 +1856,6 @@ public class ThirdPersonControllercs : MonoBehaviour {
 		newSummon.name = newSummon.name.Replace("(Clone)", ""); // remove '(Clone)' from clone so we can work out what type of monster something is.
 		
 		CombatStats summonedStats = newSummon.GetComponent<CombatStats>();
-		myStats.CurrentLeadershipSummoned += summonedStats.leadershipPerUnit;
-		
 		summonedStats.InitialiseSummon(myStats.totalMagicDamage);
 		ThirdPersonControllercs tpc = newSummon.GetComponent<ThirdPersonControllercs>();
 		tpc.PlaySummonRitual(gameObject);

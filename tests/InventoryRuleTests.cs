@@ -172,7 +172,7 @@ public class InventoryRuleTests : GameTest
         int Led() => Party.party.Armies.Where(a => a && a.name == "Knight").Sum(a => a.GetComponent<CombatStats>().units);
         Run("click Shop", "drag ChestSlot0/KnightIcon DeployedArmySlot1", "call Inventory AcceptExchange", "call Inventory CloseInventory", "wait 0.1");
         Assert.False(Ui.In("DeployedArmySlot1"));
-        Assert.True(Led() > 3);
+        Assert.Equal(8, Led()); // the exchange offered only what leadership leaves room for: 266 / 30 - 3
         Assert.Equal(Led(), Ui.In("DeployedArmySlot0").stacks);
         Run("drag DeployedArmySlot0/KnightIcon Backpack5", "wait 0.1");
         Assert.Equal(0, Led());
