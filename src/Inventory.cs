@@ -511,6 +511,7 @@ public class Inventory : MonoBehaviour {
             Destroy(currentlyShowing);
             currentlyShowing = null;
             InventoryOwner = null;
+            Exchange.SetActive(false);
         }
     }
     public void RemoveArmy(GameObject ArmyToRemove)

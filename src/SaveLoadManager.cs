@@ -67,9 +67,6 @@ public class SaveLoadManager : MonoBehaviour {
         // The inventory stays active for the whole save, and SaveScene turns it off at the end.
         Inventory.Inv.gameObject.SetActive(true);
 
-		//Save how many game objects there are
-		ES2.Save(uniqueIDList.Count,sceneObjectFile+"?tag=sceneObjectCount");
-
 		//Save Current Sub Level cause it might be dungeon we need to go back to from Load.
 		int currentSubLevel = 0;
 		GameObject levSetting = GameObject.Find("LevelSettings");
@@ -111,8 +108,7 @@ public class SaveLoadManager : MonoBehaviour {
 
 	/// <summary>
 	/// Writes gold, player level and experience, every registered object by index, then quests.
-	/// Called on its own, it skips the header values written in StartSaveScene, including the
-	/// object count.
+	/// Called on its own, it skips the header values written in StartSaveScene.
 	/// </summary>
 	public void SaveScene()
 	{
@@ -125,6 +121,9 @@ public class SaveLoadManager : MonoBehaviour {
 		ES2.Save(stats.charLevel,sceneObjectFile+"?tag=charLevel");
 		ES2.Save(stats.experience,sceneObjectFile+"?tag=experience");
 		
+		//Save how many game objects there are
+		ES2.Save(uniqueIDList.Count,sceneObjectFile+"?tag=sceneObjectCount");
+
 		//Loop through all objects & save
 		for (int i=0; i< uniqueIDList.Count; i++)
 		{
@@ -327,6 +326,8 @@ public class SaveLoadManager : MonoBehaviour {
 
 		//destroy all characters
 		DestroyInstaniatedObjects();
+		enemyParty.ResetEnemyPaty();
+		party.SetInCombat(false);
 		
 		//destroy any active deleteonloads that shouldnt persist.
 		DelOnLoad();

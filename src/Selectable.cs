@@ -33,8 +33,10 @@ public class Selectable : MonoBehaviour
 	// Clicking a party member selects it, or deselects it when it is already selected.
 	void OnClick()
 	{
-		GameEventHandler.GE.LeftButtonHandled = true;
 		if(tpc)
+		{
+			GameEventHandler.GE.LeftButtonHandled = true;
 			selectionManager.Add(tpc, gameObject);
+		}
 	}
 }

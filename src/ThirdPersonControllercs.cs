@@ -1712,6 +1712,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 					
 				} else {
 					targetTransform = null;
+					Tanking = false;
 				}
 				
 			} else { // If the enemy is dead find a new competitor 
@@ -1721,6 +1722,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 				if (nearestEnemy) {
 						SettargetTransform(nearestEnemy.transform);
 				} else {
+					Tanking = false;
 					SettargetTransform(null);
 					LastRequestedAction = ACTIONS.NONE;
 					SetFacingEnemy(false);

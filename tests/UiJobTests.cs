@@ -57,8 +57,9 @@ public class UiJobTests : GameTest
         // Play on: shield worn, archers raised, the chest's sword taken, a quest done.
         Run("key I", "drag Backpack0/Shield StatSlotArmour", "drag Backpack1/ArcherIcon DeployedArmySlot1",
             "click Chest", "drag ChestSlot2/Sword Backpack3", "call Inventory AcceptExchange", "call Inventory CloseInventory",
-            "key I", "click QuestGiver/QuestButton");
+            "key I", "click QuestGiver/QuestButton", "axis Vertical 1", "wait 1.6", "axis Vertical 0", "wait 0.5");
         Assert.NotEqual(1000, Inventory.Inv.Gold);
+        Assert.True(Get<ThirdPersonControllercs>("Player1").GetInCombat()); // the load ends this fight
 
         Run("click LoadButton", "wait 0.1");
         Assert.Equal(File.GetLastWriteTime(Path.Combine(DataDir, "Slot3")).ToString(), Ui.Text("LoadPanel/Slot3/Slot3"));
@@ -76,6 +77,13 @@ public class UiJobTests : GameTest
         Assert.Null(Ui.In("DeployedArmySlot1"));
         Assert.Contains(Get<InsideChest>("Chest").itemList, i => i.itemPrefabName == "Sword" && i.slotName == "ChestSlot2");
         Assert.False(Ui.Shown("LoadingScreen"));
+
+        // Out of combat, a save made at once after the load brings back the icons that the load made.
+        Assert.Empty(Get<EnemyParty>("Godject").Enemies);
+        Run("click LoadButton", "click SaveButton", "wait 0.1", "set SavePanel/Slot2 true", "call SavePanel OnSave", "wait 0.5", "click SaveButton");
+        Assert.Equal("Saved", Ui.Text("SaveStatus"));
+        Run("click LoadButton", "wait 0.1", "set LoadPanel/Slot2 true", "call LoadPanel OnLoad", "wait 2");
+        Assert.Equal("ArcherIcon", Ui.In("Backpack1")?.name);
     }
 
     [Fact]
@@ -143,6 +151,8 @@ public class UiJobTests : GameTest
         Assert.Equal("Summons a golem", Ui.Tooltip);
 
         ThirdPersonControllercs knight = Get<ThirdPersonControllercs>("Knight"), player = Get<ThirdPersonControllercs>("Player1");
+        // The Knight, selected, is ordered at the ghoul before it tanks.
+        Run("click Knight", "hold Fire2", "wait 0.1", "click " + panel + "Summon", "release Fire2", "wait 0.1", "click Knight");
         Run("click " + panel + "TankIt");
         Assert.True(knight.Tanking);
         Assert.Same(ghoul.transform, knight.targetTransform);
@@ -158,6 +168,11 @@ public class UiJobTests : GameTest
         Run("hold Fire2", "wait 0.1", "click " + panel + "Summon");
         Assert.Same(ghoul.transform, golem.targetTransform);
         Assert.Equal("2", Ui.Text(panel + "Summon/Queued"));
+
+        // Once the ghoul dies the tank stops tanking, though it still holds its order.
+        Run("wait 8");
+        Assert.False(ghoul.GetComponent<CombatStats>().isAlive());
+        Assert.False(knight.Tanking);
     }
 
     [Fact]
@@ -251,6 +266,9 @@ public class UiJobTests : GameTest
         Run("call Inventory CloseInventory", "wait 0.1");
 
         // The shop: half of its 10 knights for 30 gold each; the sword sold for 50.
+        // Closing the shop with the exchange window open closes that window too.
+        Run("click Shop", "drag ChestSlot0/KnightIcon Backpack4", "call Inventory CloseInventory", "wait 0.1");
+        Assert.False(Ui.Shown("Exchange"));
         Run("click Shop", "drag ChestSlot0/KnightIcon Backpack4", "set ExchangeScrollBar 0.5", "call Inventory OnScrollBarChange");
         Assert.Equal("5", Ui.Text("NumberBuying"));
         Assert.Equal("150", Ui.Text("TotalCost"));

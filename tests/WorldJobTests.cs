@@ -288,6 +288,9 @@ public class WorldJobTests : WorldTest
         Run("click Knight", "click Player1");
         Assert.False(knightSelector.activeSelf);
         Assert.True(playerSelector.activeSelf);
+        // A click on an enemy selects nothing, so it does not swallow the next attack press.
+        Run("wait 0.1", "click PortalGuardian");
+        Assert.False(GameEventHandler.GE.LeftButtonHandled);
         NoScriptErrors();
     }
 
