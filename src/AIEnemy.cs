@@ -668,7 +668,7 @@ public class AIEnemy : MonoBehaviour
         {
             if (AiState == AISTATE.PATROL_MOVE)
             {
-                AiChangeTimer -= Time.deltaTime;
+                AiChangeTimer -= dt;
                 if (AiChangeTimer < 0)
                 {
                     AiChangeTimer = 2.5f;
@@ -853,7 +853,7 @@ public class AIEnemy : MonoBehaviour
 
 	//------------------------------------------------------------------------
 	void  Reset (){
-		gameObject.tag = "Player";
+		gameObject.tag = "teamfightall";
 	}
 	//------------------------------------------------------------------------
 	void SetMeleeAttack(bool meleeAttacking)
@@ -957,21 +957,21 @@ public class AIEnemy : MonoBehaviour
 					// Placed 1.3 below the ray's hit point.
 					kaboom.y -= 1.3f;
 					Instantiate(hitEffect,kaboom,transform.rotation );
-					CombatStats enemyStats = hitResult.collider.gameObject.GetComponent<CombatStats>();
-					if (myStats && enemyStats)
-					{
-						enemyStats.ChangeHealth(-1 * myStats.totalPhysicalDamage, DAMAGETYPE.PHYSICAL);
-					}
-                    else if (!myStats)
-                    {
-                        Debug.Log("Missing combatstats" + gameObject.name);
-                    }
-					else if (!enemyStats)
-					{
-						Debug.Log("Missing combatstats" + hitResult.collider.gameObject.name);
-					}
 				}
-				else
+				CombatStats enemyStats = hitResult.collider.gameObject.GetComponent<CombatStats>();
+				if (myStats && enemyStats)
+				{
+					enemyStats.ChangeHealth(-1 * myStats.totalPhysicalDamage, DAMAGETYPE.PHYSICAL);
+				}
+                else if (!myStats)
+                {
+                    Debug.Log("Missing combatstats" + gameObject.name);
+                }
+				else if (!enemyStats)
+				{
+					Debug.Log("Missing combatstats" + hitResult.collider.gameObject.name);
+				}
+				if (!hitEffect)
 				{
 					Debug.Log("Missing hitEffect" + gameObject.name);
 				}
@@ -1265,7 +1265,7 @@ public class AIEnemy : MonoBehaviour
                 // Breath replaces the projectile when the target is within 10 units horizontally.
                 if (dist < 10)
                 {
-                    GameObject pr1 = Instantiate(BreathPrefab, BreathParent.position, Quaternion.identity) as GameObject;
+                    GameObject pr1 = Instantiate(BreathPrefab, BreathParent ? BreathParent.position : position, Quaternion.identity) as GameObject;
                     UseProjectile = false;
                     MasterAudio.PlaySound("BreathAttack",1.0f);
                     if (BreathParent)

@@ -219,7 +219,10 @@ public class CombatStats : MonoBehaviour {
 				GameObject shieldBreak = (GameObject)Instantiate(prefabHolderScript.ShieldBreak, transform.position, transform.rotation);
 				shieldBreak.transform.parent = this.transform;
 				
-				ShieldBar.gameObject.SetActive(false);
+				if (ShieldBar)
+				{
+					ShieldBar.gameObject.SetActive(false);
+				}
 				
 				if (tpc)
 				{
@@ -256,7 +259,7 @@ public class CombatStats : MonoBehaviour {
 				}
 				else
 				{
-					ht.Add(shieldChange + retVal, Color.grey, 0.0f);
+					ht.Add(shieldChange - retVal, Color.grey, 0.0f);
 				}
 			}
 
@@ -302,8 +305,10 @@ public class CombatStats : MonoBehaviour {
 		{
 			Debug.Log("Shield bar missing on " + gameObject.name);
 		}
-		
-		ShieldBar.gameObject.SetActive(true);
+		else
+		{
+			ShieldBar.gameObject.SetActive(true);
+		}
 		
 		if (ht)
 		{

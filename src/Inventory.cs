@@ -342,6 +342,11 @@ public class Inventory : MonoBehaviour {
         else
         {
             prefabToAssign = FindRandomArmy(item.ItemLevel);
+            // No army covers the rolled level: an item of the same level and quality drops instead.
+            if (prefabToAssign == null)
+            {
+                return CreateRandomItem(item.quality, item.quality, item.ItemLevel, item.ItemLevel, stacks, slotName, InsideChest.ICONCONTENTS.ITEM);
+            }
             item.iconContents = InsideChest.ICONCONTENTS.ARMY;
             Draggable dragTemp = prefabToAssign.GetComponent<Draggable>();
             CombatStats combatStats = dragTemp.ArmyPrefab.GetComponent<CombatStats>();
@@ -760,7 +765,7 @@ public class Inventory : MonoBehaviour {
         foreach (GameObject s in ss)
         {
 			ContainerSlot container = s.GetComponent<ContainerSlot>();
-            if (container.draggable)
+            if (container.draggable == null)
             {
                 if (container.draggable == null)
                 {

@@ -130,6 +130,11 @@ public class Party : MonoBehaviour
 		}
 		
 		bool found = false;
+		// An empty party has no one to send; removals may have left the index past the end.
+		if(thirdPersons.Count == 0)
+			return null;
+		if(armyRotateCount >= thirdPersons.Count)
+			armyRotateCount = 0;
 		// Remembers the starting index so the loop stops after one full lap when every member is
 		// dead.
 		int passes = armyRotateCount;

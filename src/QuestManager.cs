@@ -61,6 +61,7 @@ public class QuestManager : MonoBehaviour {
 	UILabel label;
 	UILabel titleLabel;
 	UILabel questCompleteMessage;
+	int questMessagesShown = 0;
 	UILabel theReward;
 	UILabel questCount;
 	UILabel simpleQuestText;
@@ -553,7 +554,7 @@ public class QuestManager : MonoBehaviour {
 		{
 			Quests[QuestNo].completed = true;
 			questCompleteMessage.gameObject.SetActive(true);
-			StartCoroutine(TurnOffQuestMessage());
+			StartCoroutine(TurnOffQuestMessage(++questMessagesShown));
 			// For quest 2 the help box reads "Save the Town! Complete!" followed by "+300 Exp +500
 			// Gold".
 			Inventory.Inv.setHelpBox("" + Quests[QuestNo].Title + " Complete!\n+" + Quests[QuestNo].Exp + " Exp "+"+"+Quests[QuestNo].Gold +" Gold", false);
@@ -602,14 +603,15 @@ public class QuestManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// A second completion within 3.5 seconds reuses the same label. The earlier coroutine hides it
-	/// before the newer one expires.
+	/// A second completion within 3.5 seconds reuses the same label, so only the latest
+	/// completion's coroutine hides it.
 	/// </summary>
-	IEnumerator TurnOffQuestMessage()
+	IEnumerator TurnOffQuestMessage(int messageNo)
 	{
 		yield return new WaitForSeconds(3.5f);
 		
-		questCompleteMessage.gameObject.SetActive(false);
+		if(messageNo == questMessagesShown)
+			questCompleteMessage.gameObject.SetActive(false);
 	}
 
 	/// <summary>

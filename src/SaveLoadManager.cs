@@ -121,7 +121,8 @@ public class SaveLoadManager : MonoBehaviour {
 		ES2.Save(stats.charLevel,sceneObjectFile+"?tag=charLevel");
 		ES2.Save(stats.experience,sceneObjectFile+"?tag=experience");
 		
-		//Save how many game objects there are
+		//Save how many game objects there are, less entries whose objects were destroyed
+		uniqueIDList.RemoveAll(s => s == null);
 		ES2.Save(uniqueIDList.Count,sceneObjectFile+"?tag=sceneObjectCount");
 
 		//Loop through all objects & save

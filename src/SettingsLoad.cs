@@ -5,7 +5,7 @@ using System.IO;
 
 /// <summary>
 /// Load panel. Whenever it is enabled, each load slot label shows the last write time of the save
-/// files whose path contains that label's name. A load uses the name of the selected toggle as the
+/// file named as that label. A load uses the name of the selected toggle as the
 /// file name.
 /// </summary>
 public class SettingsLoad : MonoBehaviour
@@ -82,11 +82,11 @@ public class SettingsLoad : MonoBehaviour
 
     public void OnLoad()
     {
-        statusLabel.text = "Loading... Please Wait...";
         string filename = GetLoadFile();
 
         if (filename != string.Empty)
         {
+            statusLabel.text = "Loading... Please Wait...";
             SaveLoadManager.SLManager.sceneObjectFile = filename;
             StartCoroutine(OnLoadLoadScene());
         }
@@ -126,10 +126,8 @@ public class SettingsLoad : MonoBehaviour
             UILabel label = g.GetComponent<UILabel>();
             if (label)
             {
-                // Substring match against the full path: "Slot1" also matches "Slot10", and the
-                // last matching file visited sets the label. Labels with no match keep their text.
-                int idx = path.IndexOf(label.gameObject.name);
-                if(idx!=-1)
+                // The file named as the label sets it. Labels with no match keep their text.
+                if(Path.GetFileName(path) == label.gameObject.name)
                 {
                     label.text = dt.ToString();
                 }

@@ -25,7 +25,7 @@ public class SettingsSave : MonoBehaviour
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
 
-        StartCoroutine(saveLoadManager.StartSaveScene());
+        yield return StartCoroutine(saveLoadManager.StartSaveScene());
 
         statusLabel.text = "Saved";
 
@@ -85,15 +85,14 @@ public class SettingsSave : MonoBehaviour
 
     public static void ProcessFile(string path, System.DateTime dt)
     {
-        // Same substring matching on the path as the load panel, but on labels tagged SaveSlot.
+        // Same file name matching as the load panel, but on labels tagged SaveSlot.
         GameObject[] slotTexts = GameObject.FindGameObjectsWithTag("SaveSlot");
         foreach(GameObject g in slotTexts)
         {
             UILabel label = g.GetComponent<UILabel>();
             if(label)
             {
-                int idx = path.IndexOf(label.gameObject.name);
-                if(idx!=-1)
+                if(System.IO.Path.GetFileName(path) == label.gameObject.name)
                 {
                     label.text = dt.ToString();
                 }

@@ -1359,7 +1359,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 						v.y = 0f;
 						float dist = v.magnitude;
 						if (dist < 10f) {
-							GameObject Breath = UnityEngine.Object.Instantiate( BreathPrefab, BreathParent.position, Quaternion.identity ) as GameObject;
+							GameObject Breath = UnityEngine.Object.Instantiate( BreathPrefab, BreathParent ? BreathParent.position : position, Quaternion.identity ) as GameObject;
 							useProjectile = false;
 							MasterAudio.PlaySound("BreathAttack");							
 							if (BreathParent) {
@@ -1474,7 +1474,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 					}
 				}
 							
-			if (st == ACTIONS.DISABLE) {
+			if ((st == ACTIONS.DISABLE) && (targetTransform)) {
 				if (targetTransform.tag != "Party") {
 
 					if (disableprojectile) { // note: projectile is the cloned projectile attached to the game object in question
@@ -1631,7 +1631,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 				LastRequestedAction = st;
 			} else if ((projectile) && (dir.magnitude > 3.25f)) {
 				// Do damage instead
-				CastSpell(st);
+				CastSpell(ACTIONS.DAMAGE);
 				useSpell = true;
 				LastRequestedAction = ACTIONS.DAMAGE;
 			} else {

@@ -26,14 +26,14 @@ public class UiJobTests : GameTest
     public void Job4_save_writes_the_chosen_slot_shows_its_time_and_is_refused_in_combat()
     {
         Start();
-        Run("key Escape", "click SaveButton", "wait 0.1", "set SavePanel/Slot2 true", "call SavePanel OnSave", "wait 0.5");
-        Assert.Equal("Saved", Ui.Text("SaveStatus"));
+        Run("key Escape", "click SaveButton", "wait 0.1", "set SavePanel/Slot2 true", "call SavePanel OnSave");
+        // "Saved" and the slot's time show only once the whole save is written.
+        for (int frame = 0; frame < 30 && Ui.Text("SaveStatus") != "Saved"; frame++)
+            Run("wait 0");
         string file = Path.Combine(DataDir, "Slot2");
-        Assert.True(File.Exists(file));
+        Assert.Contains("sceneObjectCount", File.ReadAllText(file));
+        Assert.Equal(File.GetLastWriteTime(file).ToString(), Ui.Text("SavePanel/Slot2/Slot2"));
         Assert.False(File.Exists(Path.Combine(DataDir, "Slot1")));
-        // The label is read once the save has begun writing: the file's time, give or take the frame it took.
-        System.TimeSpan late = File.GetLastWriteTime(file) - System.DateTime.Parse(Ui.Text("SavePanel/Slot2/Slot2"));
-        Assert.InRange(late.TotalSeconds, 0, 1.5);
         Assert.Equal("--Empty--", Ui.Text("SavePanel/Slot1/Slot1"));
         // The save steps off the mount and gets back on.
         Assert.True(Get<ThirdPersonControllercs>("Player1").mounted);
@@ -141,6 +141,15 @@ public class UiJobTests : GameTest
     public void Job13_enemy_hud_buttons_tank_weaken_summon_and_queue()
     {
         Start();
+        // With no army in the party and no one selected, an order sends no one.
+        const string guardianSummon = "PortalGuardian/HUD/EnemyPanel/Summon";
+        Run("key I", "drag DeployedArmySlot0/KnightIcon Backpack5", "wait 0.1");
+        Assert.Empty(Party.party.thirdPersons);
+        string order = Run("hold Fire2", "wait 0.1", "click " + guardianSummon, "release Fire2", "wait 0.1");
+        Assert.DoesNotContain("Exception", order);
+        Assert.Equal("", Ui.Text(guardianSummon + "/Queued"));
+        Run("drag Backpack5/KnightIcon DeployedArmySlot0", "key I", "wait 0.1");
+
         Run("key M", "axis Vertical 1", "wait 2", "axis Vertical 0");
         const string panel = "Ghoul(Clone)/HUD/EnemyPanel/";
         GameObject ghoul = Ui.Obj("Ghoul(Clone)");
