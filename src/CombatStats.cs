@@ -160,7 +160,10 @@ public class CombatStats : MonoBehaviour {
 	
 	public void SetShieldBar(float value)
 	{
-		SheildSlider.value = value;
+		if (SheildSlider)
+		{
+			SheildSlider.value = value;
+		}
 	}
 	
 	public bool isShieldAtMax()

@@ -364,7 +364,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 						var go=(UnityEngine.GameObject)Instantiate( prefabHolderScript.ShieldBreak, transform.position, transform.rotation );
 						go.transform.parent=transform;
 						myStats.SetShieldBar(0.0f);
-						myStats.ShieldBar.gameObject.SetActive(false);
+						if (myStats.ShieldBar) myStats.ShieldBar.gameObject.SetActive(false);
 					break;
 					case EFFECTS.ARMOUR:
 						// Undoes exactly the +0.25 granted with a new ARMOUR buff in
