@@ -951,13 +951,10 @@ public class AIEnemy : MonoBehaviour
         {
 			if (hitResult.transform.tag == "Party" || hitResult.transform.tag == "Player")
 			{
-				if (hitEffect)
-				{
-					Vector3 kaboom = hitResult.point;
-					// Placed 1.3 below the ray's hit point.
-					kaboom.y -= 1.3f;
-					Instantiate(hitEffect,kaboom,transform.rotation );
-				}
+				Vector3 kaboom = hitResult.point;
+				// Placed 1.3 below the ray's hit point.
+				kaboom.y -= 1.3f;
+				MakeHitEffect(kaboom);
 				CombatStats enemyStats = hitResult.collider.gameObject.GetComponent<CombatStats>();
 				if (myStats && enemyStats)
 				{
@@ -970,10 +967,6 @@ public class AIEnemy : MonoBehaviour
 				else if (!enemyStats)
 				{
 					Debug.Log("Missing combatstats" + hitResult.collider.gameObject.name);
-				}
-				if (!hitEffect)
-				{
-					Debug.Log("Missing hitEffect" + gameObject.name);
 				}
 
 			}
