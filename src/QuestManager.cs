@@ -118,7 +118,7 @@ public class QuestManager : MonoBehaviour {
 		quest.KillsRequired = 2;
 		quest.openInfo = -1;
 		// Showing quest 1 completes quest 0 and pays its 30 Exp and 10 Gold.
-		quest.TalkToQuestNo = 0;
+		quest.TalkToQuestNo = TALK_TO_MOTHER_QUEST;
 		quest.Exp = 200f;
 		quest.Gold = 400;
 		

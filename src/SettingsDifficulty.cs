@@ -12,24 +12,24 @@ public UISlider difficultySlider;
 	public void OnEnable()
 	{
 		// A missing key defaults to 2, which places the slider at 0.5.
-		int PlayerDifficulty = PlayerPrefs.GetInt("Difficulty", 2);
-		if(PlayerDifficulty == 0)
+		int PlayerDifficulty = PlayerPrefs.GetInt(PrefKeys.DIFFICULTY_KEY, (int)PrefKeys.DIFFICULTY.NORMAL);
+		if(PlayerDifficulty == (int)PrefKeys.DIFFICULTY.CASUAL)
 		{
 			difficultySlider.value = 0f;
 		}
-		else if(PlayerDifficulty == 1)
+		else if(PlayerDifficulty == (int)PrefKeys.DIFFICULTY.EASY)
 		{
 			difficultySlider.value = 0.25f;
 		}
-		else if(PlayerDifficulty == 2)
+		else if(PlayerDifficulty == (int)PrefKeys.DIFFICULTY.NORMAL)
 		{
 			difficultySlider.value = 0.5f;
 		}
-		else if(PlayerDifficulty == 3)
+		else if(PlayerDifficulty == (int)PrefKeys.DIFFICULTY.HARD)
 		{
 			difficultySlider.value = 0.75f;
 		}
-		else if(PlayerDifficulty >= 4)
+		else if(PlayerDifficulty >= (int)PrefKeys.DIFFICULTY.IMPOSSIBLE)
 		{
 			difficultySlider.value = 1f;
 		}
@@ -41,29 +41,29 @@ public UISlider difficultySlider;
 		// 5. Above 1.1 nothing is saved and the old value stays.
 		if( difficultySlider.value <= 0.1)
 		{
-			PlayerPrefs.SetInt("Difficulty", 0);
+			PlayerPrefs.SetInt(PrefKeys.DIFFICULTY_KEY, (int)PrefKeys.DIFFICULTY.CASUAL);
 		}
 		else if ( difficultySlider.value <= 0.3)
 		{
-			PlayerPrefs.SetInt("Difficulty", 1);
+			PlayerPrefs.SetInt(PrefKeys.DIFFICULTY_KEY, (int)PrefKeys.DIFFICULTY.EASY);
 		}
 		else if( difficultySlider.value <= 0.6)
 		{
-			PlayerPrefs.SetInt("Difficulty", 2);
+			PlayerPrefs.SetInt(PrefKeys.DIFFICULTY_KEY, (int)PrefKeys.DIFFICULTY.NORMAL);
 		}
 		else if( difficultySlider.value <= 0.8)
 		{
-			PlayerPrefs.SetInt("Difficulty", 3);
+			PlayerPrefs.SetInt(PrefKeys.DIFFICULTY_KEY, (int)PrefKeys.DIFFICULTY.HARD);
 		}
 		else if( difficultySlider.value <= 1.1)
 		{
-			PlayerPrefs.SetInt("Difficulty", 5);
+			PlayerPrefs.SetInt(PrefKeys.DIFFICULTY_KEY, (int)PrefKeys.DIFFICULTY.IMPOSSIBLENOLOSS);
 		}
 
 		
 		// Passes the stored value back to GameEventHandler. Without a handler the choice is still
 		// saved for later.
 		if(GameEventHandler.GE)
-			GameEventHandler.GE.SetDifficulty(PlayerPrefs.GetInt("Difficulty", 2));
+			GameEventHandler.GE.SetDifficulty(PlayerPrefs.GetInt(PrefKeys.DIFFICULTY_KEY, (int)PrefKeys.DIFFICULTY.NORMAL));
 	}
 }

@@ -479,7 +479,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 					return false;
 				}
 			} else {
-				if (magSqr > 6.0f)
+				if (magSqr > CombatStats.STAYNEARDIST)
 				{
 					v.y = 0f;
 					moveDirection = v.normalized;
@@ -520,7 +520,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 			if (userInput) {
 				SetFacingEnemy(false);
 		} else {
-			if (enemyDist < 3.25f) {
+			if (enemyDist < CombatStats.MELEERANGE) {
 				Vector3 dir = transform.forward;
 				// Inside melee range, the facing counts as aligned once each x and z component of
 				// forward is within 0.13 of enemyDirection. 0.1 equals the isMoving threshold, so
@@ -536,7 +536,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 					if (vert_speed <= 0.1f) {
 						// Followers without a rider walk at full speed toward far enemies. The
 						// player and steeds carrying a rider only creep.
-						if ((gameObject != partyScript.thePlayer) && (Rider == null) && (enemyDist > 3.25f)) {
+						if ((gameObject != partyScript.thePlayer) && (Rider == null) && (enemyDist > CombatStats.MELEERANGE)) {
 							vert_speed = 1f;
 						} else {
 							vert_speed = 0.1f;	
@@ -1125,7 +1125,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 		dir.y = 0f;
 		float mag = dir.magnitude;
 		
-		if (mag < 3.25f) {
+		if (mag < CombatStats.MELEERANGE) {
 			StartMeleeAttack();
 			vert_speed = 0f;
 		}
@@ -1159,7 +1159,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 			enemyDist = dir.magnitude - cRadius;
 		}
 		
-		if (enemyDist < 3.25f) {
+		if (enemyDist < CombatStats.MELEERANGE) {
 			StartMeleeAttack();
 			vert_speed = 0f;
 		}
@@ -1201,7 +1201,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 	/// </summary>
 	public void DoAttackHitCalculation() {
 		
-		if ((targetTransform) && (enemyDist < 3.25f)) {
+		if ((targetTransform) && (enemyDist < CombatStats.MELEERANGE)) {
 			Vector3 myVec = targetTransform.position;
 			myVec.y += 1.3f;
 			MakeHitEffect(myVec);
@@ -1300,7 +1300,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 	/// the first damaged summon, or else clears the action.
 	/// </summary>
 	IEnumerator DelayCastSpell(ACTIONS st) {
-		yield return new WaitForSeconds( 0.6f);
+		yield return new WaitForSeconds( CombatStats.SPELLCASTDELAY);
 		StartCoroutine(DelayResetSpell());
 		anim.SetBool ("castSpell", false);
 		float speed = 5.0f;
@@ -1531,7 +1531,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 		if (proj) {
 			// Casters cast beyond melee range. Up close they melee only when not tanking and fully
 			// still.
-			if (dist > 3.25f) {
+			if (dist > CombatStats.MELEERANGE) {
 				SetFacingEnemy(true);
 				CastSpell(LastRequestedAction);
 			} else if (!Tanking) {
@@ -1629,7 +1629,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 				CastSpell(st);
 				useSpell = true;
 				LastRequestedAction = st;
-			} else if ((projectile) && (dir.magnitude > 3.25f)) {
+			} else if ((projectile) && (dir.magnitude > CombatStats.MELEERANGE)) {
 				// Do damage instead
 				CastSpell(ACTIONS.DAMAGE);
 				useSpell = true;
@@ -1638,7 +1638,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 				// Run towards target and attack
 			}
 		} else if (st == ACTIONS.DAMAGE) {
-			if ((projectile) && (dir.magnitude > 3.25f)) {		
+			if ((projectile) && (dir.magnitude > CombatStats.MELEERANGE)) {		
 				CastSpell(st);
 				useSpell = true;
 				LastRequestedAction = st;
@@ -1753,7 +1753,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 	/// </summary>
 	public void SetFacingEnemy(bool facing) {
 		if (facing) {
-			FacingTime = 0.2f;
+			FacingTime = Party.PARTYFACINGTIME;
 		} else {
 			FacingTime = 0.0f;
 		}
