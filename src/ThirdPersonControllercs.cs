@@ -11,7 +11,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 
 	private enum CharacterState { Idle, Walking, Trotting, Running, Jumping }
 
-	public UnityEngine.GameObject Selector
+	public GameObject Selector
 	{
 		get { return selector; }
 		set { selector = value; }
@@ -34,7 +34,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 
 	public TrailRenderer trailRenderer;
 	public GameObject hitEffect;
-	public UnityEngine.Transform stayNear = null;
+	public Transform stayNear = null;
 	public bool FacingEnemy = false;
 	public bool MoveTowardsEnemy = false;
     public float attackHitResetTime = 0.3f;
@@ -50,7 +50,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 	private float MAXmoveTimer = 1;
 	
 	public bool Tanking = false;
-	public UnityEngine.Transform targetTransform = null;
+	public Transform targetTransform = null;
 	public SPECIALS special = SPECIALS.NONE;
 
 	private bool Dying = false;
@@ -207,7 +207,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
     /// Runs 0.2 s after Start. The 0.001 magic heal sends one health change through ChangeHealth
     /// after other objects have started.
     /// </summary>
-    System.Collections.IEnumerator DelayFixHealthBars() {
+    IEnumerator DelayFixHealthBars() {
         yield return new WaitForSeconds(0.2f);
 
         myStats.ChangeHealth(0.001f, DAMAGETYPE.MAGIC);
@@ -225,7 +225,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
         // inactive.
         if (!Selector)
         {
-            Selector = (UnityEngine.GameObject)Instantiate(prefabHolderScript.Selector, transform.position, transform.rotation);
+            Selector = (GameObject)Instantiate(prefabHolderScript.Selector, transform.position, transform.rotation);
             Selector.transform.parent = transform;
             Selector.SetActive(false);
         }
@@ -345,13 +345,13 @@ public class ThirdPersonControllercs : MonoBehaviour {
 					highest_vert_speed  *= eff.currentSlow;
 				break;
 				case EFFECTS.SPEED:
-					EffectSpeed eff1 = (EffectSpeed) EffectList[i];
+					EffectSpeed speedEffect = (EffectSpeed) EffectList[i];
 					// Set from the base speeds rather than multiplied, so several speed effects
 					// never stack. The lowest index, the oldest entry, is processed last and wins.
 					// Example: base walk 2 with currentSpeed 1.5 gives 3.
-					walkSpeed = baseWalkSpeed * eff1.currentSpeed;
-					trotSpeed = baseTrotSpeed * eff1.currentSpeed;
-					runSpeed = baseRunSpeed * eff1.currentSpeed;
+					walkSpeed = baseWalkSpeed * speedEffect.currentSpeed;
+					trotSpeed = baseTrotSpeed * speedEffect.currentSpeed;
+					runSpeed = baseRunSpeed * speedEffect.currentSpeed;
 				break;
 			}
 			// An effect is removed only once Duration drops strictly below zero.
@@ -361,7 +361,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 					case EFFECTS.SHIELD:
 						ShieldDuration = null;
 		                myStats.shield = 0f;
-						var go=(UnityEngine.GameObject)Instantiate( prefabHolderScript.ShieldBreak, transform.position, transform.rotation );
+						var go=(GameObject)Instantiate( prefabHolderScript.ShieldBreak, transform.position, transform.rotation );
 						go.transform.parent=transform;
 						myStats.SetShieldBar(0.0f);
 						if (myStats.ShieldBar) myStats.ShieldBar.gameObject.SetActive(false);
@@ -371,8 +371,8 @@ public class ThirdPersonControllercs : MonoBehaviour {
 						// DelayCastSpell. The two values must stay in step.
 						myStats.currentMagicDefence -= 0.25f;
 						myStats.currentPhysicalDefence -= 0.25f;
-						var go1=(UnityEngine.GameObject)Instantiate( prefabHolderScript.ShieldBreak, transform.position, transform.rotation );
-						go1.transform.parent=transform;
+						var armourBreak=(GameObject)Instantiate( prefabHolderScript.ShieldBreak, transform.position, transform.rotation );
+						armourBreak.transform.parent=transform;
 					break;
 					case EFFECTS.SLOW:
 						EffectSlow eff = (EffectSlow) EffectList[i];
@@ -443,12 +443,12 @@ public class ThirdPersonControllercs : MonoBehaviour {
 		// handling. The thresholds below compare the plain distance v.magnitude.
 		if ((stayNear) && (!Tanking)) {
 			Vector3 v = stayNear.position - transform.position; 
-			float magSqr = v.magnitude;
+			float distance = v.magnitude;
 			// When stuck, beyond 7 units the unit is shoved directly, 0.8 units per frame for
 			// ogres and dragon beasts and 0.5 for others, bypassing the CharacterController. From
 			// 1.7 to 7 units it tries a jump instead.
 			if (!isArmyMoving()) {
-				if (magSqr > 7.0f) {
+				if (distance > 7.0f) {
 					v.y = 0f;
 					moveDirection = v.normalized;
 
@@ -458,20 +458,20 @@ public class ThirdPersonControllercs : MonoBehaviour {
 						transform.position += moveDirection * 0.5f;
 					}	
 			}
-			else if (magSqr > 1.7f) {
+			else if (distance > 1.7f) {
 				lastJumpButtonTime = Time.time;
 				ApplyJumping();
 			}
 		}
 			// Beyond 42 units the unit teleports next to partyScript.thePlayer, which may not be
 			// stayNear.
-			if (magSqr > 42.0f) {
+			if (distance > 42.0f) {
 				TelePortToPlayer();
 			} 
 			// Catch-up range is 20 units in combat so units can spread out to fight, and 6
 			// otherwise. moveSpeed 10 overrides the smoothed speed.
 			if (InCombat) {
-				if (magSqr > 20.0f)
+				if (distance > 20.0f)
 				{
 					v.y = 0f;
 					moveDirection = v.normalized;
@@ -479,7 +479,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 					return false;
 				}
 			} else {
-				if (magSqr > CombatStats.STAYNEARDIST)
+				if (distance > CombatStats.STAYNEARDIST)
 				{
 					v.y = 0f;
 					moveDirection = v.normalized;
@@ -761,7 +761,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 			}
 		}
 		
-        GameObject mountPosition = ThirdPersonControllercs.getChildGameObject(mountUnit, "MountPoint");
+        GameObject mountPosition = getChildGameObject(mountUnit, "MountPoint");
 		if (mountPosition) {
 			transform.position = mountPosition.transform.position;	
 			transform.rotation = mountUnit.transform.rotation;
@@ -770,7 +770,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 			
             // CamPos moves to the steed, centred on its x-z axis. UnMount therefore looks for it
             // on the steed.
-            GameObject CamPos = ThirdPersonControllercs.getChildGameObject(this.gameObject, "CamPos");
+            GameObject CamPos = getChildGameObject(this.gameObject, "CamPos");
             if (CamPos) {
 				CamPos.transform.parent = mountUnit.transform;
 				Vector3 v = CamPos.transform.localPosition;
@@ -813,7 +813,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 			// The parent is cleared first so the step-off moves below are not made relative to the
 			// steed.
 			transform.parent = null;
-            GameObject CamPos = ThirdPersonControllercs.getChildGameObject(mountUnit, "CamPos");
+            GameObject CamPos = getChildGameObject(mountUnit, "CamPos");
             if (CamPos) {
 				CamPos.transform.parent = this.transform;
 				CamPos.transform.localPosition = new Vector3(0f, 2.320435f, 0f);
@@ -1149,12 +1149,12 @@ public class ThirdPersonControllercs : MonoBehaviour {
 		dir.y = 0f;
 		
         enemyDist = dir.magnitude;
-		CharacterController bo = targetTransform.gameObject.GetComponent<CharacterController>();
-		if (bo) {
+		CharacterController targetController = targetTransform.gameObject.GetComponent<CharacterController>();
+		if (targetController) {
 			// Subtracts the target's scaled capsule radius, plus 1.5 for big targets. Example:
 			// radius 1.5 at scale 2 gives 3, then 4.5; at distance 7, enemyDist is 2.5 and the
 			// attack starts.
-			float cRadius = bo.radius * targetTransform.localScale.x;
+			float cRadius = targetController.radius * targetTransform.localScale.x;
 			if (cRadius > 2f) cRadius += 1.5f;
 			enemyDist = dir.magnitude - cRadius;
 		}
@@ -1188,7 +1188,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 	
 	void MakeHitEffect(Vector3 v) {
 		if (hitEffect) {
-			UnityEngine.Object.Instantiate(hitEffect, v, transform.rotation);
+			Instantiate(hitEffect, v, transform.rotation);
 		} else {
 			Debug.Log("Missing hitEffect" + gameObject.name);
 		}
@@ -1202,9 +1202,9 @@ public class ThirdPersonControllercs : MonoBehaviour {
 	public void DoAttackHitCalculation() {
 		
 		if ((targetTransform) && (enemyDist < CombatStats.MELEERANGE)) {
-			Vector3 myVec = targetTransform.position;
-			myVec.y += 1.3f;
-			MakeHitEffect(myVec);
+			Vector3 hitEffectPos = targetTransform.position;
+			hitEffectPos.y += 1.3f;
+			MakeHitEffect(hitEffectPos);
 			
 			GiveDamageTo(targetTransform);
 			attacking = false;
@@ -1217,9 +1217,9 @@ public class ThirdPersonControllercs : MonoBehaviour {
 			
 			bool hitValue = Physics.Raycast(ray, out hit, 1.8f, 1<<10); // only raycasts onto layer 10 which is enemy
 			if ((hitValue) && (hit.transform.tag == "teamfightall") && (targetTransform != hit.transform)) {
-				Vector3 sVec = hit.point;
-				sVec.y -= 1.3f;
-				MakeHitEffect(sVec);
+				Vector3 hitEffectPos = hit.point;
+				hitEffectPos.y -= 1.3f;
+				MakeHitEffect(hitEffectPos);
 				
 				GiveDamageTo(hit.collider.gameObject.transform);
 			}
@@ -1359,7 +1359,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 						v.y = 0f;
 						float dist = v.magnitude;
 						if (dist < 10f) {
-							GameObject Breath = UnityEngine.Object.Instantiate( BreathPrefab, BreathParent ? BreathParent.position : position, Quaternion.identity ) as GameObject;
+							GameObject Breath = Instantiate( BreathPrefab, BreathParent ? BreathParent.position : position, Quaternion.identity ) as GameObject;
 							useProjectile = false;
 							MasterAudio.PlaySound("BreathAttack");							
 							if (BreathParent) {
@@ -1378,7 +1378,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 					
 					if (useProjectile) {
 						if (projectile) { // note: projectile is the cloned projectile attached to the game object in question
-							Rigidbody clone = UnityEngine.Object.Instantiate(projectile, position, transform.rotation) as Rigidbody;
+							Rigidbody clone = Instantiate(projectile, position, transform.rotation) as Rigidbody;
 							ProjectileCollision pc = clone.gameObject.GetComponent<ProjectileCollision>();
 								
 							pc.EnemyTarget = targetTransform; // fire projectile towards target
@@ -1407,7 +1407,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 							
 							clone.velocity = transform.TransformDirection( projectileDir * speed);
 							// Lives 3 s, so its reach is about 3 × speed.
-							UnityEngine.Object.Destroy(clone.gameObject, 3.0f);
+							Destroy(clone.gameObject, 3.0f);
 						} else {
 							Debug.Log(" NO projectile on " + gameObject.name);
 						}
@@ -1423,7 +1423,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 						if (myStats.BuffPowers.Length > 0) {
 					        foreach (var go in myStats.BuffPowers)
 					        {
-						        var instantiated = (UnityEngine.GameObject)Instantiate( go, targetTransform.position, targetTransform.rotation );
+						        var instantiated = (GameObject)Instantiate( go, targetTransform.position, targetTransform.rotation );
 						        instantiated.transform.parent = targetTransform;
 						        
 						        CombatStats friendlyStats = targetTransform.gameObject.GetComponent<CombatStats>();
@@ -1478,7 +1478,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 				if (targetTransform.tag != "Party") {
 
 					if (disableprojectile) { // note: projectile is the cloned projectile attached to the game object in question
-						Rigidbody clone = UnityEngine.Object.Instantiate(disableprojectile, position, transform.rotation) as Rigidbody;
+						Rigidbody clone = Instantiate(disableprojectile, position, transform.rotation) as Rigidbody;
 						ProjectileCollision pc = clone.gameObject.GetComponent<ProjectileCollision>();
 						pc.EnemyTarget = targetTransform; // fire projectile towards target
 						pc.heatSeeking = true;
@@ -1509,7 +1509,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 						}
 						// Disable shots use the default speed of 5 and no vertical tilt.
 						clone.velocity = transform.TransformDirection(Vector3.forward * speed);
-						UnityEngine.Object.Destroy(clone.gameObject, 3.0f);
+						Destroy(clone.gameObject, 3.0f);
 					} else {
 						Debug.Log(" NO disableprojectile on " + gameObject.name);
 					}
@@ -1567,8 +1567,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 				
 				switch(aBuff.effectType) {
 					case EFFECTS.SHIELD:
-						bool maxShield = targetStats.isShieldAtMax();
-						if (!maxShield) {
+						if (!targetStats.isShieldAtMax()) {
 							CastSpell(LastRequestedAction);
 						} else {
 							SettargetTransform(null);
@@ -1577,8 +1576,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 						}
 					break;	
 					case EFFECTS.HEAL:
-						bool atMaxHealth = targetStats.isAtMaxHealth();
-						if (!atMaxHealth) {
+						if (!targetStats.isAtMaxHealth()) {
 							CastSpell(LastRequestedAction);
 						} else {
 							SettargetTransform(null);
@@ -1611,7 +1609,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 		CastSpell(ACTIONS.SUMMON);
 	}
 	
-	public void FaceAndStartAttack(UnityEngine.Transform enemyTransform, ACTIONS st) {
+	public void FaceAndStartAttack(Transform enemyTransform, ACTIONS st) {
 		
 		SetFacingEnemy(true);
 		
@@ -1791,9 +1789,9 @@ public class ThirdPersonControllercs : MonoBehaviour {
 	public GameObject CanISummon(GameObject GO, ref GameObject StackToSummonOn) {
 		StackToSummonOn = null;
 		if ( HasEnoughLeadershipToSummon(GO) ) {
-			foreach (GameObject SummonCreature in SummonedCreatures) {
-				if (SummonCreature.name == GO.name) {
-					StackToSummonOn = SummonCreature;
+			foreach (GameObject summoned in SummonedCreatures) {
+				if (summoned.name == GO.name) {
+					StackToSummonOn = summoned;
 					return GO;
 				}
 			}
@@ -1850,7 +1848,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 	}
 	
 	public void SummonCreature(GameObject GO, Vector3 position) {
-		GameObject newSummon = UnityEngine.Object.Instantiate( GO, position, transform.rotation ) as GameObject;
+		GameObject newSummon = Instantiate( GO, position, transform.rotation ) as GameObject;
 		// The creature spawns at the cast point, then is placed 2.5 units to the summoner's right.
 		position = transform.position + transform.TransformDirection(Vector3.right * 2.5f);
 		newSummon.transform.position = position;
@@ -1881,10 +1879,10 @@ public class ThirdPersonControllercs : MonoBehaviour {
 	}
 	
 	public Transform FindSummonToHeal() {
-		foreach (GameObject SummonCreature in SummonedCreatures) {
-			CombatStats stats = SummonCreature.GetComponent<CombatStats>();
+		foreach (GameObject summoned in SummonedCreatures) {
+			CombatStats stats = summoned.GetComponent<CombatStats>();
 			if ( stats.Health < stats.MaxHealth ) {
-				return SummonCreature.transform;
+				return summoned.transform;
 			}
 		}
 		return null;
@@ -1967,9 +1965,9 @@ public class ThirdPersonControllercs : MonoBehaviour {
 		Vector3 vec = partyScript.thePlayer.transform.position;
 		
 		Vector3 teleportVec = transform.position;
-		teleportVec.x = UnityEngine.Random.Range(-4f, 4f) + vec.x;
+		teleportVec.x = Random.Range(-4f, 4f) + vec.x;
 		teleportVec.y = vec.y + 1;
-		teleportVec.z = UnityEngine.Random.Range(-4f, 4f) + vec.z;
+		teleportVec.z = Random.Range(-4f, 4f) + vec.z;
 		transform.position = teleportVec;
 		
 	}
