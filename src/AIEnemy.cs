@@ -282,8 +282,8 @@ public class AIEnemy : MonoBehaviour
                     case EFFECTS.SHIELD:
                         ShieldDuration = null;
                         myStats.shield = 0.0f;
-                        GameObject effect0 =  (GameObject)Instantiate(prefabHolderScript.ShieldBreak, transform.position, transform.rotation);
-                        effect0.transform.parent = transform;
+                        GameObject shieldBreak = (GameObject)Instantiate(prefabHolderScript.ShieldBreak, transform.position, transform.rotation);
+                        shieldBreak.transform.parent = transform;
                         myStats.SetShieldBar(0.0f);
                         break;
                     case EFFECTS.ARMOUR:
@@ -291,8 +291,8 @@ public class AIEnemy : MonoBehaviour
                         // applied.
                         myStats.currentMagicDefence -= 0.25f;
                         myStats.currentPhysicalDefence -= 0.25f;
-                        GameObject effect1 = (GameObject)Instantiate(prefabHolderScript.ShieldBreak, transform.position, transform.rotation);
-                        effect1.transform.parent = transform;
+                        GameObject armourBreak = (GameObject)Instantiate(prefabHolderScript.ShieldBreak, transform.position, transform.rotation);
+                        armourBreak.transform.parent = transform;
                         break;
                     case EFFECTS.TAUNT:
                         Debug.Log("Taunt End " + gameObject.name);
@@ -348,9 +348,9 @@ public class AIEnemy : MonoBehaviour
 			// Passing false lets an active taunt keep the current target.
 			if (FindEnemyTime <=0 || targetTransform == null)
 			{
-				GameObject PlayerTeamLeader = party.FindNearestPartyMember(gameObject.transform.position);
+				GameObject nearestPartyMember = party.FindNearestPartyMember(gameObject.transform.position);
 				
-				SettargetTransform(PlayerTeamLeader.transform, false);
+				SettargetTransform(nearestPartyMember.transform, false);
 				FindEnemyTime = 1.2f;
 			}
 			FindEnemyTime -= dt;
@@ -575,8 +575,7 @@ public class AIEnemy : MonoBehaviour
     }
     public void MoveToRandomPoint()
     {
-        Vector3 tempdir = RandomPoint- transform.position;
-        patrolDirection = tempdir;
+        patrolDirection = RandomPoint- transform.position;
         
     }
     public void Patrol()
@@ -946,8 +945,7 @@ public class AIEnemy : MonoBehaviour
 		Vector3 direction = new Vector3(0.0f, 1.0f, 0.0f) +  GetDirection().normalized / 4.0f;
 		Ray ray = new Ray(transform.position + direction, transform.forward);
 		RaycastHit hitResult;
-		bool blnHit = Physics.Raycast(ray, out hitResult, 1.8f);
-		if (blnHit)
+		if (Physics.Raycast(ray, out hitResult, 1.8f))
         {
 			if (hitResult.transform.tag == "Party" || hitResult.transform.tag == "Player")
 			{
@@ -1187,18 +1185,18 @@ public class AIEnemy : MonoBehaviour
     }
     IEnumerator BreathDamage(float Damage, Vector3 pos, float range)
     {
-        List<EffectBase> EffectList = new List<EffectBase>();
+        List<EffectBase> breathEffects = new List<EffectBase>();
         EffectBase effbase = new EffectBase();
         effbase.effectType = EFFECTS.DAMAGE;
         effbase.Damage = myStats.units * myStats.magicDamgePerUnit;
-        EffectList.Add(effbase);
+        breathEffects.Add(effbase);
         yield return new WaitForSeconds(0.5f);
         // Three pulses 0.5 s apart, each centred where the creature stands at that moment.
-        Party.party.ExplodeInRadius(EffectList, range, transform.position);
+        Party.party.ExplodeInRadius(breathEffects, range, transform.position);
         yield return new WaitForSeconds(0.5f);
-        Party.party.ExplodeInRadius(EffectList, range, transform.position);
+        Party.party.ExplodeInRadius(breathEffects, range, transform.position);
         yield return new WaitForSeconds(0.5f);
-        Party.party.ExplodeInRadius(EffectList, range, transform.position);
+        Party.party.ExplodeInRadius(breathEffects, range, transform.position);
     }
     IEnumerator DelayCastSpell(ACTIONS st)
     {
@@ -1258,13 +1256,13 @@ public class AIEnemy : MonoBehaviour
                 // Breath replaces the projectile when the target is within 10 units horizontally.
                 if (dist < 10)
                 {
-                    GameObject pr1 = Instantiate(BreathPrefab, BreathParent ? BreathParent.position : position, Quaternion.identity) as GameObject;
+                    GameObject breath = Instantiate(BreathPrefab, BreathParent ? BreathParent.position : position, Quaternion.identity) as GameObject;
                     UseProjectile = false;
                     MasterAudio.PlaySound("BreathAttack",1.0f);
                     if (BreathParent)
                     {
-                        pr1.transform.parent = BreathParent;
-                        pr1.transform.rotation = BreathParent.rotation;
+                        breath.transform.parent = BreathParent;
+                        breath.transform.rotation = BreathParent.rotation;
                     }
 
                     float Damage = myStats.units * myStats.magicDamgePerUnit;
@@ -1283,7 +1281,7 @@ public class AIEnemy : MonoBehaviour
                         position = LaunchPoints[0].position;
 
                     }
-                    Transform tempTransfrom = targetTransform;
+                    Transform originalTarget = targetTransform;
                     int armyCount = 0;
                     for (int i = 0; i < Projectiles; i++)
                     {
@@ -1356,7 +1354,7 @@ public class AIEnemy : MonoBehaviour
                         Destroy(clone.gameObject, 3);
 
                     }
-                    targetTransform = tempTransfrom;
+                    targetTransform = originalTarget;
                 }
                 else
                 {
@@ -1521,9 +1519,8 @@ public class AIEnemy : MonoBehaviour
     {
         if (myStats.Summon.Length > 0)
         {
-            int Rndm = Random.Range(0, myStats.Summon.Length);
-            int FailSafe = 0;
-            GameObject ret= myStats.Summon[Rndm];
+            int summonIndex = Random.Range(0, myStats.Summon.Length);
+            GameObject ret= myStats.Summon[summonIndex];
             if (CanISummon(ret, ref StackToSummonOn))
             {
                 return ret;
@@ -1658,8 +1655,8 @@ public class AIEnemy : MonoBehaviour
         }
         else
         {
-            GameObject SpawnERobject = (GameObject)Instantiate(prefabHolderScript.GenericSpawn, transform.position, transform.rotation);
-            SpawnEnemy tempSpawn = SpawnERobject.GetComponent<SpawnEnemy>();
+            GameObject genericSpawner = (GameObject)Instantiate(prefabHolderScript.GenericSpawn, transform.position, transform.rotation);
+            SpawnEnemy tempSpawn = genericSpawner.GetComponent<SpawnEnemy>();
             tempSpawn.Respawn = gameObject;
             gameObject.SetActive(false);
             GameObject HUD = gameObject.GetComponent<CombatStats>().HUDPanel;
