@@ -169,8 +169,8 @@ public class CombatStats : MonoBehaviour {
 	public bool isShieldAtMax()
 	{
 		// 0.1f is a bias for floating point inaccuracies
-		float mxc = ((MaxHealth) * units) * MaxShield;
-		if (shield >= mxc - 0.1f)
+		float shieldCap = ((MaxHealth) * units) * MaxShield;
+		if (shield >= shieldCap - 0.1f)
 		{
 			return true;
 		}
@@ -206,12 +206,12 @@ public class CombatStats : MonoBehaviour {
 			shield += shieldChange;
 			float retVal = shield;
 			// The cap covers the whole stack: MaxHealth 100, 3 units and MaxShield 0.2 give 60.
-			float mxc = ((MaxHealth) * units)*MaxShield;
-			shield = Mathf.Clamp(shield, 0, mxc);
+			float stackShieldCap = ((MaxHealth) * units)*MaxShield;
+			shield = Mathf.Clamp(shield, 0, stackShieldCap);
 			
 			if (SheildSlider)
 			{
-				SheildSlider.value = Mathf.Clamp(shield/mxc,0.0f,1.0f);
+				SheildSlider.value = Mathf.Clamp(shield/stackShieldCap,0.0f,1.0f);
 			}
 			
 			// Only a shield pushed below zero breaks and drops its effect; one landing exactly on
@@ -302,7 +302,7 @@ public class CombatStats : MonoBehaviour {
 			}
 		}
 		
-		float mx = ((MaxHealth) * units) * MaxShield; // 20% of Healthbar
+		float shieldCap = ((MaxHealth) * units) * MaxShield; // 20% of Healthbar
 		
 		if (!ShieldBar)
 		{
@@ -315,21 +315,21 @@ public class CombatStats : MonoBehaviour {
 		
 		if (ht)
 		{
-			if( ( shield + shieldChange ) < mx)
+			if( ( shield + shieldChange ) < shieldCap)
 			{
 				ht.Add(shieldChange, Color.white, 0.0f);	
 			}
 			else
 			{
-				ht.Add(mx - shield, Color.white, 0.0f);	
+				ht.Add(shieldCap - shield, Color.white, 0.0f);	
 			}
 		}
 		shield += shieldChange;
-		shield = Mathf.Clamp( shield, 0, mx );
+		shield = Mathf.Clamp( shield, 0, shieldCap );
 		
 		if (SheildSlider)
 		{
-			SheildSlider.value = Mathf.Clamp(shield/mx,0.0f,1.0f);
+			SheildSlider.value = Mathf.Clamp(shield/shieldCap,0.0f,1.0f);
 		}
 		return shieldChange;
 	}
@@ -362,16 +362,16 @@ public class CombatStats : MonoBehaviour {
 		//update summoner of the leadership
 		if (Summoner)
 		{
-			AIEnemy ai = Summoner.GetComponent<AIEnemy>();
-			if (ai)
+			AIEnemy summonerAi = Summoner.GetComponent<AIEnemy>();
+			if (summonerAi)
 			{
-				ai.RecalulateCurrentLeadershipSummoned();
+				summonerAi.RecalulateCurrentLeadershipSummoned();
 			}
 			
-			ThirdPersonControllercs tpc = Summoner.GetComponent<ThirdPersonControllercs>();
-			if (tpc)
+			ThirdPersonControllercs summonerTpc = Summoner.GetComponent<ThirdPersonControllercs>();
+			if (summonerTpc)
 			{
-				tpc.RecalulateCurrentLeadershipSummoned();
+				summonerTpc.RecalulateCurrentLeadershipSummoned();
 			}
 			
 		}
@@ -523,8 +523,8 @@ public class CombatStats : MonoBehaviour {
 		// a total of 272.5, so 2 units with the top at 72.5.
 		if (Health <= 0.0f)
 		{
-			float total2 = (units * MaxHealth) + Health;
-			int newUnits = (int)(total2 / MaxHealth);
+			float totalHealth = (units * MaxHealth) + Health;
+			int newUnits = (int)(totalHealth / MaxHealth);
 			ChangeUnits(newUnits);
 			
 			if ( units <= 0 )
@@ -605,16 +605,16 @@ public class CombatStats : MonoBehaviour {
 							}
 						
 							// Experience is rolled separately from gold, then halved.
-							int amount2 = (int)(Random.Range(min,max) / 2);
+							int experienceGained = Random.Range(min,max) / 2;
 
-							amount2 = (int)(amount2 / GameEventHandler.GE.GetDifficultyMultipler());
+							experienceGained = (int)(experienceGained / GameEventHandler.GE.GetDifficultyMultipler());
 	                                                if (ht)
 							{
-	                                                        ht.Add("Exp +" + amount2, Color.cyan, 0.0f);
+	                                                        ht.Add("Exp +" + experienceGained, Color.cyan, 0.0f);
 							}
 							CombatStats playerStats = party.thePlayer.GetComponent<CombatStats>();
 							
-							playerStats.AddExperience(amount2);
+							playerStats.AddExperience(experienceGained);
 						}
 					}
 					
@@ -637,7 +637,7 @@ public class CombatStats : MonoBehaviour {
 			}
 			else
 			{
-				Health = (total2 - (newUnits * MaxHealth));
+				Health = (totalHealth - (newUnits * MaxHealth));
 			}
 		}
 		
@@ -699,11 +699,9 @@ public class CombatStats : MonoBehaviour {
 	public void InitialiseSummon(float MagicPower)
 	{
 		
-		float ImportantPower = MagicPower;
-		
-		int SummonUnits = (int)(ImportantPower / MaxHealth) + 1;
+		int SummonUnits = (int)(MagicPower / MaxHealth) + 1;
 		ChangeUnits(SummonUnits);
-		Health = ImportantPower % MaxHealth;
+		Health = MagicPower % MaxHealth;
 		
 		if (Health == 0)
 		{
@@ -961,7 +959,7 @@ public class CombatStats : MonoBehaviour {
 		
 		if (!HUDPanel)
 		{
-			MonoBehaviour.print("NO HUD AFTER 4 FRAMES - creating a HUD");
+			print("NO HUD AFTER 4 FRAMES - creating a HUD");
 			OnEnemyReEnabled();
 			if (counter < 32)
 			{

@@ -130,10 +130,10 @@ public class Inventory : MonoBehaviour {
     }
     private void DestorySlotsOfTag(string Tag)
     {
-        GameObject[] allTags = GameObject.FindGameObjectsWithTag(Tag); //find all the containers with this tag
-        foreach (GameObject tag in allTags)
+        GameObject[] slots = GameObject.FindGameObjectsWithTag(Tag); //find all the containers with this tag
+        foreach (GameObject slot in slots)
         {
-            DestoryContainerContents(tag);
+            DestoryContainerContents(slot);
         }
     }
     /// <summary>
@@ -148,11 +148,10 @@ public class Inventory : MonoBehaviour {
     }
     public void LinkIconsToArmies()
     {
-        string Tag = "DeployedArmySlot";
-        GameObject[] allTags = GameObject.FindGameObjectsWithTag(Tag); //find all the deployed army containers
-        foreach (GameObject tag in allTags)
+        GameObject[] slots = GameObject.FindGameObjectsWithTag("DeployedArmySlot"); //find all the deployed army containers
+        foreach (GameObject slot in slots)
         {
-            ContainerSlot container = tag.GetComponent<ContainerSlot>();
+            ContainerSlot container = slot.GetComponent<ContainerSlot>();
             if (container.draggable)
             {
                 party.LinkIconToArmy(container.draggable.ArmyPrefab, container.draggable.gameObject);
@@ -171,9 +170,7 @@ public class Inventory : MonoBehaviour {
         playerStats.ResetStatsToBaseValues();
 
 		for(int i = 0; i < statSlots.Count; i++){
-			Transform child = statSlots[i].transform;
-			GameObject x = child.gameObject;
-			ContainerSlot container = x.GetComponent<ContainerSlot>();
+			ContainerSlot container = statSlots[i].GetComponent<ContainerSlot>();
 			if(container.draggable){ //if this slot contains an item with stats add them to player
 
 				for(int c = 0; c < container.draggable.baseStats.Count; c++){
@@ -475,7 +472,7 @@ public class Inventory : MonoBehaviour {
 
             if (s.transform.childCount > 0)
             {
-                ContainerSlot container = s.transform.gameObject.GetComponent<ContainerSlot>();
+                ContainerSlot container = s.GetComponent<ContainerSlot>();
                 if (container.draggable)
                 {
                     InsideChest.Item itemData = new InsideChest.Item();
@@ -534,10 +531,10 @@ public class Inventory : MonoBehaviour {
     }
     public bool GetInCombat()
     {
-        ThirdPersonControllercs isCombat = party.thePlayer.GetComponent<ThirdPersonControllercs>();
+        ThirdPersonControllercs playerController = party.thePlayer.GetComponent<ThirdPersonControllercs>();
         //note the player attack player behavior handles the status change slightly different
         //,in that it is active while punching and has not timer
-        return isCombat.GetInCombat();
+        return playerController.GetInCombat();
     }
     public int GetPlayerLeadership()
     {
@@ -583,9 +580,7 @@ public class Inventory : MonoBehaviour {
 			Exchange.SetActive(false);
 			return;
 		}
-		ContainerSlot destSlotCheck = DestinationSlot.GetComponent<ContainerSlot>();
 		ContainerSlot fromSlotCheck = FromSlot.GetComponent<ContainerSlot>();	
-		Draggable destinationIcon = destSlotCheck.draggable;
 		Draggable fromIcon = fromSlotCheck.draggable;
 		// Taking the whole stack moves the icon itself; otherwise the source shrinks and a new
 		// icon with the bought count goes to the destination. With price 5, buying 3 of 10 leaves
@@ -601,7 +596,7 @@ public class Inventory : MonoBehaviour {
 		else{
 			//remove from the chest and create  new item ontop of the current one in the player inventory
 			fromIcon.ChangeStacks(fromIcon.stacks - numberBuying);
-			GameObject NewIcon = CreateNewIcon(numberBuying,fromIcon.gameObject,DestinationSlot);
+			CreateNewIcon(numberBuying,fromIcon.gameObject,DestinationSlot);
 			//a persons stacks follow them now
 			BuyIt(cost);
 		}
@@ -733,7 +728,7 @@ public class Inventory : MonoBehaviour {
                     if (AvailableBackpackSpot)
                     {
                         CombatStats selectedArmyCombatStats = instanceArmy.GetComponent<CombatStats>(); //need to know its level
-                        GameObject createdArmyIcon = CreateNewIcon(selectedArmyCombatStats.units, ArmyIcons[i], AvailableBackpackSpot);
+                        CreateNewIcon(selectedArmyCombatStats.units, ArmyIcons[i], AvailableBackpackSpot);
                     }
                     else
                     {
@@ -767,10 +762,7 @@ public class Inventory : MonoBehaviour {
 			ContainerSlot container = s.GetComponent<ContainerSlot>();
             if (container.draggable == null)
             {
-                if (container.draggable == null)
-                {
-                    return container;
-                }
+                return container;
             }
 		}
 		//okay no empty slots found .. see if any armies
