@@ -56,8 +56,7 @@ public class Party : MonoBehaviour
 		{
 			playerCombatStats = thePlayer.GetComponent<CombatStats>();
 			playerCombatStats.ResetStatsToBaseValues();
-			string str = playerCombatStats.StatsToText();
-			CharacterSheet.text = str;
+			CharacterSheet.text = playerCombatStats.StatsToText();
 			playerTpc = thePlayer.GetComponent<ThirdPersonControllercs>();
 		}
 	}
@@ -129,7 +128,7 @@ public class Party : MonoBehaviour
 			}
 		}
 		
-		bool found = false;
+		bool lapDone = false;
 		// An empty party has no one to send; removals may have left the index past the end.
 		if(thirdPersons.Count == 0)
 			return null;
@@ -137,9 +136,9 @@ public class Party : MonoBehaviour
 			armyRotateCount = 0;
 		// Remembers the starting index so the loop stops after one full lap when every member is
 		// dead.
-		int passes = armyRotateCount;
+		int startIndex = armyRotateCount;
 		
-		while(!found)
+		while(!lapDone)
 		{
 			// Returning here does not advance armyRotateCount, so repeated calls pick the same
 			// living member until it dies.
@@ -150,8 +149,8 @@ public class Party : MonoBehaviour
 			else
 			{
 				incArmyRotateCount();
-				if(passes == armyRotateCount)
-					found = true;
+				if(startIndex == armyRotateCount)
+					lapDone = true;
 			}
 		}
 		return null;
@@ -225,11 +224,11 @@ public class Party : MonoBehaviour
 	
 	public void Party_Attack()
 	{	
-		foreach(GameObject ArmyPref in Armies)
+		foreach(GameObject army in Armies)
 		{
-			if(ArmyPref)
+			if(army)
 			{
-				ThirdPersonControllercs thirdPst = ArmyPref.GetComponent<ThirdPersonControllercs>();
+				ThirdPersonControllercs thirdPst = army.GetComponent<ThirdPersonControllercs>();
 				if(thirdPst)
 				{
 					if(!thirdPst.Tanking)
@@ -266,11 +265,11 @@ public class Party : MonoBehaviour
 	
 	public void faceAttack(Transform Enemy, ACTIONS st)
 	{
-		foreach(GameObject ArmyPref in Armies)
+		foreach(GameObject army in Armies)
 		{
-			if(ArmyPref)
+			if(army)
 			{
-				ThirdPersonControllercs thirdPst = ArmyPref.GetComponent<ThirdPersonControllercs>();
+				ThirdPersonControllercs thirdPst = army.GetComponent<ThirdPersonControllercs>();
 				if(thirdPst)
 				{
 					if(!thirdPst.Tanking)
@@ -292,11 +291,11 @@ public class Party : MonoBehaviour
 	public void setPartyFacingEnemy(bool faceEn)
 	{
 		
-		foreach(GameObject ArmyPref in Armies)
+		foreach(GameObject army in Armies)
 		{
-			if(ArmyPref)
+			if(army)
 			{
-				ThirdPersonControllercs thirdPst = ArmyPref.GetComponent<ThirdPersonControllercs>();
+				ThirdPersonControllercs thirdPst = army.GetComponent<ThirdPersonControllercs>();
 				if(thirdPst)
 				{
 					thirdPst.SetFacingEnemy(faceEn);
@@ -323,20 +322,20 @@ public class Party : MonoBehaviour
 		float near = 100000;
 		GameObject nearestGO = thePlayer;
 		
-		foreach(GameObject ArmyPref in Armies)
+		foreach(GameObject army in Armies)
 		{
-			if(ArmyPref)
+			if(army)
 			{
-				float dist = Vector3.Distance(Position, ArmyPref.transform.position);
+				float dist = Vector3.Distance(Position, army.transform.position);
 				//check if lower (and alive)
 				if(dist < near)
 				{
-					ThirdPersonControllercs thirdPst = ArmyPref.GetComponent<ThirdPersonControllercs>();
+					ThirdPersonControllercs thirdPst = army.GetComponent<ThirdPersonControllercs>();
 					if(thirdPst)
 					{
 						if(thirdPst.isAlive())
 						{
-							nearestGO = ArmyPref;
+							nearestGO = army;
 							near = dist;	
 						}
 					}
@@ -380,11 +379,11 @@ public class Party : MonoBehaviour
 	/// </summary>
 	public GameObject checkIfArmyExists(GameObject GO)
 	{
-		foreach(GameObject ArmyPref in Armies)
+		foreach(GameObject army in Armies)
 		{
-			if((ArmyPref)&&(ArmyPref.name == GO.name))
+			if((army)&&(army.name == GO.name))
 			{
-				return ArmyPref;
+				return army;
 			}
 		}		
 		
@@ -595,15 +594,15 @@ public class Party : MonoBehaviour
 	{
 		int unitsRevived = 0;
 		//dont res while running away
-		bool bTest = true;
+		bool mayRevive = true;
 		// With OnlyResInCombat set and the player out of combat, no units are revived, but the
 		// plain heal below can still apply.
 		if(playerTpc.GetInCombat() == false && OnlyResInCombat == true)
-			bTest = false;
+			mayRevive = false;
 		
 		if(cStats.Summoner == null)
 		{
-			if((cStats.OriginalUnits > cStats.units)&&(cStats != playerCombatStats)&&(bTest == true))
+			if((cStats.OriginalUnits > cStats.units)&&(cStats != playerCombatStats)&&(mayRevive == true))
 			{	
 				//how many units we can bring back
 				unitsRevived = (int)Mathf.Floor(resurrectPower / cStats.MaxHealth);

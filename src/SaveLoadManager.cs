@@ -358,9 +358,7 @@ public class SaveLoadManager : MonoBehaviour {
 		}
 		else
 		{
-			{
-				StartCoroutine(LoadScene());	
-			}
+			StartCoroutine(LoadScene());	
 		}
 	}
 	
@@ -438,11 +436,11 @@ public class SaveLoadManager : MonoBehaviour {
 		if(ES2.Exists(sceneObjectFile))
 		{
 			int sceneObjectCount = ES2.Load<int>(sceneObjectFile+"?tag=sceneObjectCount");
-			// Objects are rebuilt in saved index order. The returned transform is not used here.
+			// Objects are rebuilt in saved index order.
 			for (int i=0; i<sceneObjectCount; i++)
 			{
 				//Create the prefab object.
-				Transform t = LoadObject(i,sceneObjectFile);
+				LoadObject(i,sceneObjectFile);
 			}
 		}
 		
@@ -539,8 +537,8 @@ public class SaveLoadManager : MonoBehaviour {
         		int units = ES2.Load<int>(file+ "?tag=units"+i);
         		combatStats.ChangeUnits(units);
         		
-				ThirdPersonControllercs isTpc = go.GetComponent<ThirdPersonControllercs>();
-				if(isTpc)
+				ThirdPersonControllercs tpc = go.GetComponent<ThirdPersonControllercs>();
+				if(tpc)
 				{
 					
 					// Other controllers are added back to the party. For the player, only the
@@ -562,17 +560,17 @@ public class SaveLoadManager : MonoBehaviour {
         	{
 				string currentParentName = ES2.Load<string>(file+"?tag=currentParentName"+i); //ex: Slot0
 				
-				int isChest = currentParentName.IndexOf("Chest"); //it's going to be an item that is in a chest.. so we need to delete it as the chest will load it back which will make a duplicate.
+				int chestIndex = currentParentName.IndexOf("Chest"); //it's going to be an item that is in a chest.. so we need to delete it as the chest will load it back which will make a duplicate.
 				
-				if(isChest != -1)
+				if(chestIndex != -1)
 				{
 					// Returning null skips the remaining blocks for this index.
 					Destroy(draggable.gameObject);
 					return null;
 				}
 				
-				int found = currentParentName.IndexOf("SpellSlot");
-				if(found != -1)
+				int spellSlotIndex = currentParentName.IndexOf("SpellSlot");
+				if(spellSlotIndex != -1)
 				{
 					Debug.Log("Slot Name: "+currentParentName + " SaveObj.name:"+go.name);
 				}
@@ -580,12 +578,12 @@ public class SaveLoadManager : MonoBehaviour {
 				draggable.inventory = Inventory.Inv;
 				// The parent is found by scene name, so slot names must be unique. If none is
 				// found, the item keeps its parent but still gets level, quality and stacks.
-				GameObject obj2 = GameObject.Find(currentParentName);
-				if(obj2)
+				GameObject parentSlot = GameObject.Find(currentParentName);
+				if(parentSlot)
 				{
-					draggable.transform.parent = obj2.transform;
-					draggable.SetCurrentParent(obj2.transform);
-					ContainerSlot slot = obj2.GetComponent<ContainerSlot>();
+					draggable.transform.parent = parentSlot.transform;
+					draggable.SetCurrentParent(parentSlot.transform);
+					ContainerSlot slot = parentSlot.GetComponent<ContainerSlot>();
 					slot.draggable = draggable;
 					draggable.setScalePos(draggable.transform,slot);
 				}
@@ -660,8 +658,7 @@ public class SaveLoadManager : MonoBehaviour {
 		if(prefab.GetComponent<SaveThis>() == null)
 			throw new System.Exception("Can't instantiate a prefab which has no SaveThis attached. -"+prefab.name);
 		
-		GameObject newobject = Instantiate(prefab, position, rotation) as GameObject;
-		return newobject;
+		return Instantiate(prefab, position, rotation) as GameObject;
 	}
 
 	public GameObject InstantiatePrefab(string prefabName)
