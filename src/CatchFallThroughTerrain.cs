@@ -11,10 +11,10 @@ public class CatchFallThroughTerrain : MonoBehaviour {
 	/// </summary>
 	void OnTriggerEnter( Collider other )
 	{
-		GameObject gos = GameObject.Find("StartPosition");
-		if (gos)
+		GameObject startPosition = GameObject.Find("StartPosition");
+		if (startPosition)
 		{
-			other.gameObject.transform.position = gos.transform.position;
+			other.gameObject.transform.position = startPosition.transform.position;
 		}
 		else
 		{

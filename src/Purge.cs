@@ -18,9 +18,8 @@ public class Purge : MonoBehaviour {
 		if(!party)
 			Debug.Log("Party not found in "+gameObject.name);
 
-		GameObject ggo;
-		ggo = GameObject.Find("PrefabHolder");
-		prefabHolderScript = ggo.GetComponent<PrefabHolderScript>();
+		GameObject prefabHolderGO = GameObject.Find("PrefabHolder");
+		prefabHolderScript = prefabHolderGO.GetComponent<PrefabHolderScript>();
 	}
 	
 	void OnClick()

@@ -35,9 +35,9 @@ public class SaveThis : MonoBehaviour {
 		saveLoadManager = GameObject.Find("SaveLoadManager").GetComponent<SaveLoadManager>();
 		saveLoadManager.uniqueIDList.Add(this);
 		
-		GameObject prefab = saveLoadManager.FindPrefabWithName(prefabName);
+		GameObject listedPrefab = saveLoadManager.FindPrefabWithName(prefabName);
 		
-		if(!prefab)
+		if(!listedPrefab)
 		{
 			Debug.Log("PREFAB DOES NOT EXIST IN saveLoadManager.PREFAB LIST. ADD IT NOW OR SAVES WILL BREAK! NAME ="+prefabName);
 		}

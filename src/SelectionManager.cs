@@ -18,8 +18,8 @@ public class SelectionManager : MonoBehaviour
 		GameObject prefabholder = GameObject.Find("PrefabHolder");
 		prefabHolderScript = prefabholder.GetComponent<PrefabHolderScript>();
 		
-		GameObject goj = GameObject.Find("Godject");
-		party = goj.GetComponent<Party>();
+		GameObject godject = GameObject.Find("Godject");
+		party = godject.GetComponent<Party>();
 	}
 	
 	public bool Hastpc(ThirdPersonControllercs tpc)

@@ -42,9 +42,9 @@ public class SettingGraphics : MonoBehaviour {
 		if(go)
 			ls = go.GetComponent<LevelSettings>();
 		GameObject[] gos = GameObject.FindGameObjectsWithTag("GraphicsQualityToggle");
-		foreach(GameObject go2 in gos)
+		foreach(GameObject toggleGO in gos)
 		{
-			UIToggle ut= go2.GetComponent<UIToggle>();
+			UIToggle ut= toggleGO.GetComponent<UIToggle>();
 			if(ut)
 			{
 				if(ut.value)

@@ -46,10 +46,7 @@ public class Summon : MonoBehaviour {
         // command list. It never summons in this case.
         if(GEHandler && GEHandler.GetFire2())
         {
-            GameObject GO = null;
-
-
-			GO = selectionManager.GetSelected();
+            GameObject GO = selectionManager.GetSelected();
             if (GO == null)
             {
                 GO = party.GetArmy(ACTIONS.DAMAGE);
@@ -80,8 +77,7 @@ public class Summon : MonoBehaviour {
         Debug.Log("tooltip");
         if(show)
         {
-            string text = "Summons a golem";
-            UITooltip.ShowText(text);
+            UITooltip.ShowText("Summons a golem");
         }
         else
         {
