@@ -152,7 +152,7 @@ public class AIEnemy : MonoBehaviour
     Rigidbody myRigidbody;
     float vert_speed;
     float horiz_speed;
-    public EffectBase ShieldDuration = null;
+    public EffectBase ShieldEffect = null;
     PrefabHolderScript prefabHolderScript;
     float FindEnemyTime = 0.0f;
     EnemyParty enemyParty;
@@ -244,7 +244,7 @@ public class AIEnemy : MonoBehaviour
     {
         if (effBase.effectType == EFFECTS.SHIELD)
         {
-            ShieldDuration = effBase;
+            ShieldEffect = effBase;
         }
         EffectList.Add(effBase);
     }
@@ -280,7 +280,7 @@ public class AIEnemy : MonoBehaviour
                 switch (EffectList[i].effectType)
                 {
                     case EFFECTS.SHIELD:
-                        ShieldDuration = null;
+                        ShieldEffect = null;
                         myStats.shield = 0.0f;
                         GameObject shieldBreak = (GameObject)Instantiate(prefabHolderScript.ShieldBreak, transform.position, transform.rotation);
                         shieldBreak.transform.parent = transform;

@@ -229,27 +229,27 @@ public class CombatStats : MonoBehaviour {
 				
 				if (tpc)
 				{
-					if (tpc.ShieldDuration != null)
+					if (tpc.ShieldEffect != null)
 					{
-						if( tpc.EffectList.Remove( tpc.ShieldDuration ) == false )
+						if( tpc.EffectList.Remove( tpc.ShieldEffect ) == false )
 						{
-							Debug.Log("Can't remove ? tpc.EffectList.Remove( tpc.ShieldDuration ) " + gameObject.name );
+							Debug.Log("Can't remove ? tpc.EffectList.Remove( tpc.ShieldEffect ) " + gameObject.name );
 						}
 					}
 					
-					tpc.ShieldDuration = null;
+					tpc.ShieldEffect = null;
 				}
 				else if (ai)
 				{
-					if (ai.ShieldDuration != null)
+					if (ai.ShieldEffect != null)
 					{
-						if( ai.EffectList.Remove( ai.ShieldDuration ) == false )
+						if( ai.EffectList.Remove( ai.ShieldEffect ) == false )
 						{
-							Debug.Log("Can't remove ? tpc.EffectList.Remove( tpc.ShieldDuration ) " + gameObject.name );
+							Debug.Log("Can't remove ? tpc.EffectList.Remove( tpc.ShieldEffect ) " + gameObject.name );
 						}
 					}
 					
-					ai.ShieldDuration = null;
+					ai.ShieldEffect = null;
 				}
 				
 			}
@@ -273,32 +273,32 @@ public class CombatStats : MonoBehaviour {
 		// effect.
 		if (tpc)
 		{
-			if (tpc.ShieldDuration == null)
+			if (tpc.ShieldEffect == null)
 			{
-				tpc.ShieldDuration = new EffectBase();
-				tpc.ShieldDuration.initialDuration = 10.0f;
-				tpc.ShieldDuration.Duration = tpc.ShieldDuration.initialDuration;
-				tpc.ShieldDuration.effectType = EFFECTS.SHIELD;
-				tpc.AddToEffectList(tpc.ShieldDuration);
+				tpc.ShieldEffect = new EffectBase();
+				tpc.ShieldEffect.initialDuration = 10.0f;
+				tpc.ShieldEffect.Duration = tpc.ShieldEffect.initialDuration;
+				tpc.ShieldEffect.effectType = EFFECTS.SHIELD;
+				tpc.AddToEffectList(tpc.ShieldEffect);
 			}
 			else
 			{
-				tpc.ShieldDuration.Duration = tpc.ShieldDuration.initialDuration;
+				tpc.ShieldEffect.Duration = tpc.ShieldEffect.initialDuration;
 			}
 		}
 		else if (ai)
 		{
-			if (ai.ShieldDuration == null)
+			if (ai.ShieldEffect == null)
 			{
-				ai.ShieldDuration = new EffectBase();
-				ai.ShieldDuration.initialDuration = 10.0f;
-				ai.ShieldDuration.Duration = ai.ShieldDuration.initialDuration;
-				ai.ShieldDuration.effectType = EFFECTS.SHIELD;
-				ai.AddToEffectList(ai.ShieldDuration);
+				ai.ShieldEffect = new EffectBase();
+				ai.ShieldEffect.initialDuration = 10.0f;
+				ai.ShieldEffect.Duration = ai.ShieldEffect.initialDuration;
+				ai.ShieldEffect.effectType = EFFECTS.SHIELD;
+				ai.AddToEffectList(ai.ShieldEffect);
 			}
 			else
 			{
-				ai.ShieldDuration.Duration = ai.ShieldDuration.initialDuration;
+				ai.ShieldEffect.Duration = ai.ShieldEffect.initialDuration;
 			}
 		}
 		

@@ -102,7 +102,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
     private float vert_speed;
 	private float horiz_speed;
 	private float highest_vert_speed = 0f;
-	public EffectBase ShieldDuration;
+	public EffectBase ShieldEffect;
 
     private GameObject selector;
 
@@ -268,12 +268,12 @@ public class ThirdPersonControllercs : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A shield is also referenced by ShieldDuration. A newer shield replaces that reference, but
+	/// A shield is also referenced by ShieldEffect. A newer shield replaces that reference, but
 	/// the older entry stays in the list.
 	/// </summary>
 	public void AddToEffectList(EffectBase effBase) {
 		if (effBase.effectType == EFFECTS.SHIELD) {
-			ShieldDuration = effBase;
+			ShieldEffect = effBase;
 		}
 
 		EffectList.Add(effBase);
@@ -359,7 +359,7 @@ public class ThirdPersonControllercs : MonoBehaviour {
 			if (EffectList[i].Duration < 0f) {
 				switch(EffectList[i].effectType) {
 					case EFFECTS.SHIELD:
-						ShieldDuration = null;
+						ShieldEffect = null;
 		                myStats.shield = 0f;
 						var go=(GameObject)Instantiate( prefabHolderScript.ShieldBreak, transform.position, transform.rotation );
 						go.transform.parent=transform;

@@ -25,7 +25,7 @@ public class CombatRuleTests : GameTest
         guardian.ChangeShield(cap + 50);
         Assert.Equal(cap, guardian.shield, 3);
         Assert.True(guardian.ShieldBar.gameObject.activeSelf);
-        Assert.Same(ai.ShieldDuration, ai.HasEffect(EFFECTS.SHIELD));
+        Assert.Same(ai.ShieldEffect, ai.HasEffect(EFFECTS.SHIELD));
 
         // Absorbed: health untouched.
         guardian.ChangeHealth(-(cap - 10), DAMAGETYPE.PHYSICAL);
@@ -37,7 +37,7 @@ public class CombatRuleTests : GameTest
         guardian.ChangeHealth(-(10 + through), DAMAGETYPE.PHYSICAL);
         Assert.Equal(0f, guardian.shield);
         Assert.False(guardian.ShieldBar.gameObject.activeSelf);
-        Assert.Null(ai.ShieldDuration);
+        Assert.Null(ai.ShieldEffect);
         Assert.Null(ai.HasEffect(EFFECTS.SHIELD));
         Assert.Equal(max / 2, guardian.Health, 2);
 
@@ -184,11 +184,11 @@ public class CombatRuleTests : GameTest
         Assert.Equal(10f, guardianStats.shield);
 
         Run("wait 4.6");
-        Assert.NotNull(knight.ShieldDuration);
-        Assert.NotNull(guardian.ShieldDuration);
+        Assert.NotNull(knight.ShieldEffect);
+        Assert.NotNull(guardian.ShieldEffect);
         Run("wait 0.4");
-        Assert.Null(knight.ShieldDuration);
-        Assert.Null(guardian.ShieldDuration);
+        Assert.Null(knight.ShieldEffect);
+        Assert.Null(guardian.ShieldEffect);
         Assert.Null(knight.HasEffect(EFFECTS.SHIELD));
         Assert.Null(guardian.HasEffect(EFFECTS.SHIELD));
         Assert.Equal(0f, knightStats.shield);
