@@ -2,13 +2,13 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1-3: the title page, leaving the game, loading a saved game from the title page.</summary>
+/// <summary>The title page, leaving the game, loading a saved game from the title page.</summary>
 public class TitleJobTests : GameTest
 {
     static bool Shown(string name) => GameObject.Find(name) != null;
 
     [Fact]
-    public void Job1_NewGame_Back_and_Load_tab_switch_the_title_menus()
+    public void NewGame_Back_and_Load_tab_switch_the_title_menus()
     {
         Run("call Controller OnNewGame");
         Assert.False(Shown("FirstMenu"));
@@ -30,7 +30,7 @@ public class TitleJobTests : GameTest
     [InlineData("OnNormal", PrefKeys.DIFFICULTY.NORMAL, 1f)]
     [InlineData("OnHard", PrefKeys.DIFFICULTY.HARD, 1.25f)]
     [InlineData("OnImpossible", PrefKeys.DIFFICULTY.IMPOSSIBLENOLOSS, 1.75f)]
-    public void Job1_difficulty_button_stores_it_and_loads_the_level(string button, PrefKeys.DIFFICULTY stored, float multiplier)
+    public void difficulty_button_stores_it_and_loads_the_level(string button, PrefKeys.DIFFICULTY stored, float multiplier)
     {
         NewGame(button);
         Assert.Equal((int)stored, PlayerPrefs.GetInt(PrefKeys.DIFFICULTY_KEY, -1));
@@ -42,7 +42,7 @@ public class TitleJobTests : GameTest
     [Theory]
     [InlineData("call Controller OnExit")]
     [InlineData("call Controller OnNewGame", "call Controller OnNormal", "wait 0.5", "click MenuButton", "click QuitButton")]
-    public void Job2_Exit_and_the_Quit_button_end_the_program(params string[] lines)
+    public void Exit_and_the_Quit_button_end_the_program(params string[] lines)
     {
         Run(lines[..^1]);
         Assert.True(Running);
@@ -53,7 +53,7 @@ public class TitleJobTests : GameTest
     }
 
     [Fact]
-    public void Job3_empty_slot_refuses_and_a_saved_slot_brings_the_game_back()
+    public void empty_slot_refuses_and_a_saved_slot_brings_the_game_back()
     {
         Run("call Controller OnLoadGame", "call LoadTab OnLoadFromTitlePage", "wait 0.5");
         Assert.Equal("Nothing has been saved here!", Get<UILabel>("LoadTab/StatusLabel").text);

@@ -15,7 +15,7 @@ static class Ui
 }
 
 /// <summary>
-/// Jobs 4-8, 13-16, 20 and 23 played with typed lines after New Game (normal difficulty):
+/// The menus and HUD played with typed lines after New Game (normal difficulty):
 /// what the player sees on labels and panels, or what the game stored.
 /// </summary>
 public class UiJobTests : GameTest
@@ -23,7 +23,7 @@ public class UiJobTests : GameTest
     void Start() { NewGame(); Run("wait 0.5"); }
 
     [Fact]
-    public void Job4_save_writes_the_chosen_slot_shows_its_time_and_is_refused_in_combat()
+    public void save_writes_the_chosen_slot_shows_its_time_and_is_refused_in_combat()
     {
         Start();
         Run("key Escape", "click SaveButton", "wait 0.1", "set SavePanel/Slot2 true", "call SavePanel OnSave");
@@ -47,7 +47,7 @@ public class UiJobTests : GameTest
     }
 
     [Fact]
-    public void Job5_loading_in_the_level_brings_back_gold_quests_armies_items_and_chests()
+    public void loading_in_the_level_brings_back_gold_quests_armies_items_and_chests()
     {
         Start();
         Run("key Escape", "click SaveButton", "wait 0.1", "set SavePanel/Slot3 true", "call SavePanel OnSave", "wait 0.5", "click SaveButton");
@@ -87,7 +87,7 @@ public class UiJobTests : GameTest
     }
 
     [Fact]
-    public void Job6_difficulty_slider_is_stored_handed_on_and_divides_kill_rewards()
+    public void difficulty_slider_is_stored_handed_on_and_divides_kill_rewards()
     {
         Start();
         Run("key Escape", "click SettingsButton");
@@ -109,7 +109,7 @@ public class UiJobTests : GameTest
     }
 
     [Fact]
-    public void Job7_graphics_toggles_set_the_quality_and_the_level_features_follow()
+    public void graphics_toggles_set_the_quality_and_the_level_features_follow()
     {
         Start();
         Assert.True(Ui.Shown("Grass"));
@@ -122,7 +122,7 @@ public class UiJobTests : GameTest
     }
 
     [Fact]
-    public void Job8_sound_sliders_set_master_audio_and_the_listener()
+    public void sound_sliders_set_master_audio_and_the_listener()
     {
         Start();
         Run("key Escape", "click SettingsButton", "set MusicSlider 0.3", "call Sound OnMusicChange");
@@ -138,7 +138,7 @@ public class UiJobTests : GameTest
     }
 
     [Fact]
-    public void Job13_enemy_hud_buttons_tank_weaken_summon_and_queue()
+    public void enemy_hud_buttons_tank_weaken_summon_and_queue()
     {
         Start();
         // With no army in the party and no one selected, an order sends no one.
@@ -185,7 +185,7 @@ public class UiJobTests : GameTest
     }
 
     [Fact]
-    public void Job14_party_hud_buttons_purge_and_special_with_tooltips()
+    public void party_hud_buttons_purge_and_special_with_tooltips()
     {
         Start();
         Run("call Knight/HUD/PartyPanel/Special OnTooltip true");
@@ -214,7 +214,7 @@ public class UiJobTests : GameTest
     }
 
     [Fact]
-    public void Job15_quest_giver_shows_the_quest_pays_the_talk_quest_and_info_screens_open()
+    public void quest_giver_shows_the_quest_pays_the_talk_quest_and_info_screens_open()
     {
         Start();
         CombatStats player = Get<CombatStats>("Player1");
@@ -245,7 +245,7 @@ public class UiJobTests : GameTest
     }
 
     [Fact]
-    public void Job16_items_chests_shops_and_army_icons()
+    public void items_chests_shops_and_army_icons()
     {
         Start();
         CombatStats player = Get<CombatStats>("Player1");
@@ -303,7 +303,7 @@ public class UiJobTests : GameTest
     }
 
     [Fact]
-    public void Job20_minimap_hides_and_shows_with_its_camera()
+    public void minimap_hides_and_shows_with_its_camera()
     {
         Start();
         Run("call MiniMapToggle HideMiniMap");
@@ -315,7 +315,7 @@ public class UiJobTests : GameTest
     }
 
     [Fact]
-    public void Job23_time_bar_shows_slow_time_and_a_hud_button_restores_it()
+    public void time_bar_shows_slow_time_and_a_hud_button_restores_it()
     {
         Start();
         UISlider bar = Get<UISlider>("TimeBar");

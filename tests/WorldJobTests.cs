@@ -35,7 +35,7 @@ public abstract class WorldTest : GameTest
 }
 
 /// <summary>
-/// Jobs 9, 10, 11, 12, 17, 18, 19, 21, 22, 24 and 25 in the example's level, played with typed
+/// Moving, fighting and the world in the example's level, played with typed
 /// lines from New Game (Normal unless said otherwise). Map: the player starts mounted on ogreMount at
 /// StartPosition (0,0,0) looking along +z; Knight (3,0,-2); ghouls spawn at (0,0,15), the
 /// Necromancer at (0,0,60), the Cyclops at (-50,0,0); Portal (40,0,0) with its guardian at
@@ -44,7 +44,7 @@ public abstract class WorldTest : GameTest
 public class WorldJobTests : WorldTest
 {
     [Fact]
-    public void Job9_axes_move_the_mounted_party_M_dismounts_Jump_jumps_right_mouse_orbits_M_mounts()
+    public void axes_move_the_mounted_party_M_dismounts_Jump_jumps_right_mouse_orbits_M_mounts()
     {
         NewGame();
         ThirdPersonControllercs player = Get<ThirdPersonControllercs>("Player1");
@@ -91,7 +91,7 @@ public class WorldJobTests : WorldTest
     }
 
     [Fact]
-    public void Job10_a_left_click_swings_and_holding_it_over_an_enemy_makes_the_party_attack_it()
+    public void a_left_click_swings_and_holding_it_over_an_enemy_makes_the_party_attack_it()
     {
         NewGame();
         Animator playerAnim = Get<Animator>("Player1"), knightAnim = Get<Animator>("Knight");
@@ -124,7 +124,7 @@ public class WorldJobTests : WorldTest
     }
 
     [Fact]
-    public void Job11_the_Necromancer_patrols_wakes_within_25_casts_summons_and_despawns_far_away()
+    public void the_Necromancer_patrols_wakes_within_25_casts_summons_and_despawns_far_away()
     {
         NewGame();
         // Right of the ghouls' spawner, then forward into the Necromancer's (radius 30 round (0,0,60)).
@@ -185,7 +185,7 @@ public class WorldJobTests : WorldTest
     }
 
     [Fact]
-    public void Job12_a_kill_on_Casual_drops_stacks_pays_double_levels_up_and_ends_combat()
+    public void a_kill_on_Casual_drops_stacks_pays_double_levels_up_and_ends_combat()
     {
         NewGame("OnCasual");
         CombatStats player = Get<CombatStats>("Player1");
@@ -225,7 +225,7 @@ public class WorldJobTests : WorldTest
     }
 
     [Fact]
-    public void Job17_Knight_tanks_alone_catches_up_from_far_behind_is_resurrected_and_comes_to_the_player()
+    public void Knight_tanks_alone_catches_up_from_far_behind_is_resurrected_and_comes_to_the_player()
     {
         NewGame();
         Run("axis Vertical 1", "wait 1.6", "axis Vertical 0");
@@ -274,7 +274,7 @@ public class WorldJobTests : WorldTest
     }
 
     [Fact]
-    public void Job18_clicking_a_party_member_shows_its_selector_and_clicking_again_hides_it()
+    public void clicking_a_party_member_shows_its_selector_and_clicking_again_hides_it()
     {
         NewGame();
         GameObject knightSelector = Obj("Knight").transform.Find("Selector(Clone)").gameObject;
@@ -295,7 +295,7 @@ public class WorldJobTests : WorldTest
     }
 
     [Fact]
-    public void Job19_the_Cyclops_breathes_on_the_party_and_the_players_death_restarts_the_level_at_StartPosition()
+    public void the_Cyclops_breathes_on_the_party_and_the_players_death_restarts_the_level_at_StartPosition()
     {
         NewGame();
         ThirdPersonControllercs player = Get<ThirdPersonControllercs>("Player1");
@@ -325,7 +325,7 @@ public class WorldJobTests : WorldTest
     }
 
     [Fact]
-    public void Job21_the_fall_catcher_puts_what_falls_in_back_at_StartPosition()
+    public void the_fall_catcher_puts_what_falls_in_back_at_StartPosition()
     {
         NewGame();
         Transform ogre = Obj("ogreMount").transform, player = Obj("Player1").transform;
@@ -341,7 +341,7 @@ public class WorldJobTests : WorldTest
     }
 
     [Fact]
-    public void Job22_the_distance_spawners_HUD_shows_only_while_Player1_is_inside()
+    public void the_distance_spawners_HUD_shows_only_while_Player1_is_inside()
     {
         NewGame();
         Transform spawner = Obj("DistanceSpawner").transform, player = Obj("Player1").transform, knight = Obj("Knight").transform;
@@ -361,7 +361,7 @@ public class WorldJobTests : WorldTest
     }
 
     [Fact]
-    public void Job24_the_delayed_sound_plays_once_three_seconds_after_the_level_starts()
+    public void the_delayed_sound_plays_once_three_seconds_after_the_level_starts()
     {
         NewGame();
         const string sound = "AudioSource.Play: DelayedSound";
@@ -373,7 +373,7 @@ public class WorldJobTests : WorldTest
     }
 
     [Fact]
-    public void Job25_the_guardians_death_opens_the_portal_to_level_2_and_the_Leviathon_ends_the_game()
+    public void the_guardians_death_opens_the_portal_to_level_2_and_the_Leviathon_ends_the_game()
     {
         NewGame();
         NewLevelTrigger portal = Obj("Portal").GetComponent<NewLevelTrigger>();
