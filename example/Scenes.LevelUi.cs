@@ -125,11 +125,11 @@ static partial class Scenes
     /// <summary>Toggles Slot1..Slot3 (the file names), each with a label of the same name, and the status label.</summary>
     static UILabel USlots(Transform panel, string toggleTag, string labelTag, int group, string status)
     {
-        foreach (string slot in TitleSlots)
+        foreach (string slot in SaveSlots)
         {
             UIToggle toggle = UAdd<UIToggle>(slot, panel, null, toggleTag);
             toggle.group = group;
-            toggle.value = slot == TitleSlots[0];
+            toggle.value = slot == SaveSlots[0];
             UNode(slot, toggle.transform, "--Empty--", labelTag);
         }
         return ULabel(status, panel, "");

@@ -7,7 +7,7 @@ using UnityEngine;
 static partial class Scenes
 {
     /// <summary>The save slots; the level's save panel writes files of the same names.</summary>
-    static readonly string[] TitleSlots = { "Slot1", "Slot2", "Slot3" };
+    static readonly string[] SaveSlots = { "Slot1", "Slot2", "Slot3" };
 
     public static void Register()
     {
